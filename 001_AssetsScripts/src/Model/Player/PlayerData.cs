@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Model.Player
+{
+    /// <summary>
+    /// Holds no data.
+    /// </summary>
+    public class PlayerData
+    {
+    }
+}
