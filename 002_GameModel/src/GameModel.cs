@@ -28,11 +28,11 @@ namespace GameModel
         [ProtoMember(700)]
         public bool PersonalBestScoreReached;
         /// <summary>
-        /// This field is assigned only through the internal constructor from the best score known
-        /// when the run starts.
+        /// This field is assigned through the internal constructor from the best score known
+        /// when the run starts, and by the serializer when a saved run is read back.
         /// </summary>
         [ProtoMember(710)]
-        public readonly float PersonalBestScore;
+        public float PersonalBestScore;
         
         public GameData() { }
         internal GameData(int gameVersionCode, int gameId, GameType gameType, bool personalBestScoreReached, float personalBestScore)
@@ -56,7 +56,7 @@ namespace GameModel
         [ProtoMember(100)]
         public int VersionCode;
         [ProtoMember(200)]
-        public readonly Dictionary<SkillType, int> Skills;
+        public Dictionary<SkillType, int> Skills;
         [ProtoMember(300)]
         public int Day;
         [ProtoMember(310)]
@@ -66,7 +66,7 @@ namespace GameModel
         [ProtoMember(401)]
         public double Money;
         [ProtoMember(500)]
-        public readonly Dictionary<TutorialType, bool> CompletedTutorials;
+        public Dictionary<TutorialType, bool> CompletedTutorials;
         
         public GameTypeData()
         {
@@ -90,10 +90,10 @@ namespace GameModel
         public int GameIdCycle;
         
         [ProtoMember(300)]
-        public readonly Dictionary<SkillType, int> Skills;
+        public Dictionary<SkillType, int> Skills;
 
         [ProtoMember(400)] 
-        public readonly Dictionary<TutorialType, bool> CompletedTutorials;
+        public Dictionary<TutorialType, bool> CompletedTutorials;
         
         [ProtoMember(500)]
         public int CurrencyMain;
@@ -105,10 +105,10 @@ namespace GameModel
         [ProtoMember(520)]
         public PowerUpType SelectedPowerUp;
         [ProtoMember(522)]
-        public readonly Dictionary<PowerUpType, int> PowerUpCharges;
+        public Dictionary<PowerUpType, int> PowerUpCharges;
         
         [ProtoMember(530)]
-        public readonly Dictionary<PowerUpType, bool> PurchasedPowerUp;
+        public Dictionary<PowerUpType, bool> PurchasedPowerUp;
 
         [ProtoMember(10000)]
         public GameData Game;
@@ -162,7 +162,7 @@ namespace GameModel
    
         /// <summary>
         /// Initial values for a fresh profile. With initializeNew false, every field keeps its
-        /// default, including the readonly dictionaries, which stay null.
+        /// default, including the dictionaries, which stay null.
         /// </summary>
         public PlayerModel(bool initializeNew)
         {

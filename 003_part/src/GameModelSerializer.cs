@@ -1,3 +1,4 @@
+namespace GameSerializer {
 /// <summary>
 /// Hand-written protobuf-net type model for the save profile. Each known type gets a Write and a
 /// Read method, and each field is tied to a fixed field number. Once saves exist, changing a number
@@ -61,7 +62,7 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
             // stored form stable if the enum declaration is reordered. Any member missing from
             // this switch throws, so new members must be added here and in the matching Read.
             switch (gameType) {
-                case GameModel.GameType.NormalGame: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+                case GameModel.GameType.Endless: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
                 default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, gameType); break;
             }
         }
@@ -131,7 +132,7 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
                     GameModel.GameType gameType = default(GameModel.GameType);
                     int raw = reader.ReadInt32();
                     switch (raw) {
-                        case 100: gameType = GameModel.GameType.NormalGame; break;
+                        case 100: gameType = GameModel.GameType.Endless; break;
                         // A stored number with no matching member throws, so the save fails to
                         // load. It is not mapped to a fallback value.
                         default: reader.ThrowEnumException(typeof(GameModel.GameType), raw); break;
@@ -368,12 +369,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
             // default-value check above may skip it.
             switch (selectedPowerUp) {
                 case GameModel.PowerUpType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-                case GameModel.PowerUpType.Fly: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-                case GameModel.PowerUpType.Great: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-                case GameModel.PowerUpType.Auto: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-                case GameModel.PowerUpType.XTime: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-                case GameModel.PowerUpType.Mie: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-                case GameModel.PowerUpType.Mirror: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+                case GameModel.PowerUpType.Immunity: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+                case GameModel.PowerUpType.Magnet: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+                case GameModel.PowerUpType.CurrencyGreater: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+                case GameModel.PowerUpType.Currency: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+                case GameModel.PowerUpType.Energy: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+                case GameModel.PowerUpType.Slow: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
                 default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, selectedPowerUp); break;
             }
         }
@@ -553,12 +554,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
                     int raw = reader.ReadInt32();
                     switch (raw) {
                         case 0: powerUp = GameModel.PowerUpType.None; break;
-                        case 100: powerUp = GameModel.PowerUpType.Fly; break;
-                        case 200: powerUp = GameModel.PowerUpType.Great; break;
-                        case 300: powerUp = GameModel.PowerUpType.Auto; break;
-                        case 400: powerUp = GameModel.PowerUpType.XTime; break;
-                        case 500: powerUp = GameModel.PowerUpType.Mie; break;
-                        case 600: powerUp = GameModel.PowerUpType.Mirror; break;
+                        case 100: powerUp = GameModel.PowerUpType.Immunity; break;
+                        case 200: powerUp = GameModel.PowerUpType.Magnet; break;
+                        case 300: powerUp = GameModel.PowerUpType.CurrencyGreater; break;
+                        case 400: powerUp = GameModel.PowerUpType.Currency; break;
+                        case 500: powerUp = GameModel.PowerUpType.Energy; break;
+                        case 600: powerUp = GameModel.PowerUpType.Slow; break;
                         // An unknown stored number throws rather than falling back to None.
                         default: reader.ThrowEnumException(typeof(GameModel.PowerUpType), raw); break;
                     }
@@ -951,7 +952,7 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
     private static void Write(GameModel.GameType obj, ProtoBuf.ProtoWriter writer) {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (obj) {
-            case GameModel.GameType.NormalGame: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.GameType.Endless: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj); break;
         }
     }
@@ -963,7 +964,7 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         GameModel.GameType value = default(GameModel.GameType);
         int raw = reader.ReadInt32();
         switch (raw) {
-            case 100: value = GameModel.GameType.NormalGame; break;
+            case 100: value = GameModel.GameType.Endless; break;
             default: reader.ThrowEnumException(typeof(GameModel.GameType), raw); break;
         }
         return value;
@@ -979,14 +980,14 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (key) {
             case GameModel.SkillType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.SkillType.Demote: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.SkillType.Promote: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.SkillType.Bouncy: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.SkillType.Door: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.SkillType.Cat: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.SkillType.SatNavi: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
-            case GameModel.SkillType.Yetifrisbee: ProtoBuf.ProtoWriter.WriteInt32(700, writer); break;
-            case GameModel.SkillType.Yetibomb: ProtoBuf.ProtoWriter.WriteInt32(800, writer); break;
+            case GameModel.SkillType.CoinTypeDistance: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.SkillType.MagnetDuration: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.SkillType.ImmunityDuration: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.SkillType.PowerUpSpawn: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.SkillType.PowerPerCoin: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.SkillType.ReducedRespawnCost: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.SkillType.ScoreMultiplier: ProtoBuf.ProtoWriter.WriteInt32(700, writer); break;
+            case GameModel.SkillType.SlowPercent: ProtoBuf.ProtoWriter.WriteInt32(800, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, key); break;
         }
         int value = obj.Value;
@@ -1009,14 +1010,14 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
                     int raw = reader.ReadInt32();
                     switch (raw) {
                         case 0: skill = GameModel.SkillType.None; break;
-                        case 100: skill = GameModel.SkillType.Demote; break;
-                        case 200: skill = GameModel.SkillType.Promote; break;
-                        case 300: skill = GameModel.SkillType.Bouncy; break;
-                        case 400: skill = GameModel.SkillType.Door; break;
-                        case 500: skill = GameModel.SkillType.Cat; break;
-                        case 600: skill = GameModel.SkillType.SatNavi; break;
-                        case 700: skill = GameModel.SkillType.Yetifrisbee; break;
-                        case 800: skill = GameModel.SkillType.Yetibomb; break;
+                        case 100: skill = GameModel.SkillType.CoinTypeDistance; break;
+                        case 200: skill = GameModel.SkillType.MagnetDuration; break;
+                        case 300: skill = GameModel.SkillType.ImmunityDuration; break;
+                        case 400: skill = GameModel.SkillType.PowerUpSpawn; break;
+                        case 500: skill = GameModel.SkillType.PowerPerCoin; break;
+                        case 600: skill = GameModel.SkillType.ReducedRespawnCost; break;
+                        case 700: skill = GameModel.SkillType.ScoreMultiplier; break;
+                        case 800: skill = GameModel.SkillType.SlowPercent; break;
                         // An unknown skill number throws, so a save holding a skill this build
                         // does not know fails to load.
                         default: reader.ThrowEnumException(typeof(GameModel.SkillType), raw); break;
@@ -1045,12 +1046,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (key) {
             case GameModel.TutorialType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.TutorialType.TapSpaceToStart: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.TutorialType.Update2: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.TutorialType.Soba: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.TutorialType.Update3: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.TutorialType.Christmas: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.TutorialType.Haunted: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.TutorialType.RoadTurn: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.TutorialType.RoadSlide: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.TutorialType.RoadJump: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.TutorialType.RoadTilt: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.TutorialType.RoadTap: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.TutorialType.RoadDoubleTap: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, key); break;
         }
         bool value = obj.Value;
@@ -1072,12 +1073,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
                     int raw = reader.ReadInt32();
                     switch (raw) {
                         case 0: tutorial = GameModel.TutorialType.None; break;
-                        case 100: tutorial = GameModel.TutorialType.TapSpaceToStart; break;
-                        case 200: tutorial = GameModel.TutorialType.Update2; break;
-                        case 300: tutorial = GameModel.TutorialType.Soba; break;
-                        case 400: tutorial = GameModel.TutorialType.Update3; break;
-                        case 500: tutorial = GameModel.TutorialType.Christmas; break;
-                        case 600: tutorial = GameModel.TutorialType.Haunted; break;
+                        case 100: tutorial = GameModel.TutorialType.RoadTurn; break;
+                        case 200: tutorial = GameModel.TutorialType.RoadSlide; break;
+                        case 300: tutorial = GameModel.TutorialType.RoadJump; break;
+                        case 400: tutorial = GameModel.TutorialType.RoadTilt; break;
+                        case 500: tutorial = GameModel.TutorialType.RoadTap; break;
+                        case 600: tutorial = GameModel.TutorialType.RoadDoubleTap; break;
                         default: reader.ThrowEnumException(typeof(GameModel.TutorialType), raw); break;
                     }
                     key = tutorial;
@@ -1101,12 +1102,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (obj) {
             case GameModel.PowerUpType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.PowerUpType.Fly: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.PowerUpType.Great: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.PowerUpType.Auto: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.PowerUpType.XTime: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.PowerUpType.Mie: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.PowerUpType.Mirror: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.PowerUpType.Immunity: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.PowerUpType.Magnet: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.PowerUpType.CurrencyGreater: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.PowerUpType.Currency: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.PowerUpType.Energy: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.PowerUpType.Slow: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj); break;
         }
     }
@@ -1118,12 +1119,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         int raw = reader.ReadInt32();
         switch (raw) {
             case 0: value = GameModel.PowerUpType.None; break;
-            case 100: value = GameModel.PowerUpType.Fly; break;
-            case 200: value = GameModel.PowerUpType.Great; break;
-            case 300: value = GameModel.PowerUpType.Auto; break;
-            case 400: value = GameModel.PowerUpType.XTime; break;
-            case 500: value = GameModel.PowerUpType.Mie; break;
-            case 600: value = GameModel.PowerUpType.Mirror; break;
+            case 100: value = GameModel.PowerUpType.Immunity; break;
+            case 200: value = GameModel.PowerUpType.Magnet; break;
+            case 300: value = GameModel.PowerUpType.CurrencyGreater; break;
+            case 400: value = GameModel.PowerUpType.Currency; break;
+            case 500: value = GameModel.PowerUpType.Energy; break;
+            case 600: value = GameModel.PowerUpType.Slow; break;
             default: reader.ThrowEnumException(typeof(GameModel.PowerUpType), raw); break;
         }
         return value;
@@ -1136,12 +1137,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (key) {
             case GameModel.PowerUpType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.PowerUpType.Fly: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.PowerUpType.Great: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.PowerUpType.Auto: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.PowerUpType.XTime: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.PowerUpType.Mie: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.PowerUpType.Mirror: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.PowerUpType.Immunity: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.PowerUpType.Magnet: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.PowerUpType.CurrencyGreater: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.PowerUpType.Currency: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.PowerUpType.Energy: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.PowerUpType.Slow: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, key); break;
         }
         int value = obj.Value;
@@ -1163,12 +1164,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
                     int raw = reader.ReadInt32();
                     switch (raw) {
                         case 0: powerUp = GameModel.PowerUpType.None; break;
-                        case 100: powerUp = GameModel.PowerUpType.Fly; break;
-                        case 200: powerUp = GameModel.PowerUpType.Great; break;
-                        case 300: powerUp = GameModel.PowerUpType.Auto; break;
-                        case 400: powerUp = GameModel.PowerUpType.XTime; break;
-                        case 500: powerUp = GameModel.PowerUpType.Mie; break;
-                        case 600: powerUp = GameModel.PowerUpType.Mirror; break;
+                        case 100: powerUp = GameModel.PowerUpType.Immunity; break;
+                        case 200: powerUp = GameModel.PowerUpType.Magnet; break;
+                        case 300: powerUp = GameModel.PowerUpType.CurrencyGreater; break;
+                        case 400: powerUp = GameModel.PowerUpType.Currency; break;
+                        case 500: powerUp = GameModel.PowerUpType.Energy; break;
+                        case 600: powerUp = GameModel.PowerUpType.Slow; break;
                         default: reader.ThrowEnumException(typeof(GameModel.PowerUpType), raw); break;
                     }
                     key = powerUp;
@@ -1192,12 +1193,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (key) {
             case GameModel.PowerUpType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.PowerUpType.Fly: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.PowerUpType.Great: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.PowerUpType.Auto: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.PowerUpType.XTime: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.PowerUpType.Mie: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.PowerUpType.Mirror: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.PowerUpType.Immunity: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.PowerUpType.Magnet: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.PowerUpType.CurrencyGreater: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.PowerUpType.Currency: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.PowerUpType.Energy: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.PowerUpType.Slow: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, key); break;
         }
         bool value = obj.Value;
@@ -1218,12 +1219,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
                     int raw = reader.ReadInt32();
                     switch (raw) {
                         case 0: powerUp = GameModel.PowerUpType.None; break;
-                        case 100: powerUp = GameModel.PowerUpType.Fly; break;
-                        case 200: powerUp = GameModel.PowerUpType.Great; break;
-                        case 300: powerUp = GameModel.PowerUpType.Auto; break;
-                        case 400: powerUp = GameModel.PowerUpType.XTime; break;
-                        case 500: powerUp = GameModel.PowerUpType.Mie; break;
-                        case 600: powerUp = GameModel.PowerUpType.Mirror; break;
+                        case 100: powerUp = GameModel.PowerUpType.Immunity; break;
+                        case 200: powerUp = GameModel.PowerUpType.Magnet; break;
+                        case 300: powerUp = GameModel.PowerUpType.CurrencyGreater; break;
+                        case 400: powerUp = GameModel.PowerUpType.Currency; break;
+                        case 500: powerUp = GameModel.PowerUpType.Energy; break;
+                        case 600: powerUp = GameModel.PowerUpType.Slow; break;
                         default: reader.ThrowEnumException(typeof(GameModel.PowerUpType), raw); break;
                     }
                     key = powerUp;
@@ -1246,14 +1247,14 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (obj) {
             case GameModel.SkillType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.SkillType.Demote: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.SkillType.Promote: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.SkillType.Bouncy: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.SkillType.Door: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.SkillType.Cat: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.SkillType.SatNavi: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
-            case GameModel.SkillType.Yetifrisbee: ProtoBuf.ProtoWriter.WriteInt32(700, writer); break;
-            case GameModel.SkillType.Yetibomb: ProtoBuf.ProtoWriter.WriteInt32(800, writer); break;
+            case GameModel.SkillType.CoinTypeDistance: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.SkillType.MagnetDuration: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.SkillType.ImmunityDuration: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.SkillType.PowerUpSpawn: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.SkillType.PowerPerCoin: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.SkillType.ReducedRespawnCost: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.SkillType.ScoreMultiplier: ProtoBuf.ProtoWriter.WriteInt32(700, writer); break;
+            case GameModel.SkillType.SlowPercent: ProtoBuf.ProtoWriter.WriteInt32(800, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj); break;
         }
     }
@@ -1265,14 +1266,14 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         int raw = reader.ReadInt32();
         switch (raw) {
             case 0: value = GameModel.SkillType.None; break;
-            case 100: value = GameModel.SkillType.Demote; break;
-            case 200: value = GameModel.SkillType.Promote; break;
-            case 300: value = GameModel.SkillType.Bouncy; break;
-            case 400: value = GameModel.SkillType.Door; break;
-            case 500: value = GameModel.SkillType.Cat; break;
-            case 600: value = GameModel.SkillType.SatNavi; break;
-            case 700: value = GameModel.SkillType.Yetifrisbee; break;
-            case 800: value = GameModel.SkillType.Yetibomb; break;
+            case 100: value = GameModel.SkillType.CoinTypeDistance; break;
+            case 200: value = GameModel.SkillType.MagnetDuration; break;
+            case 300: value = GameModel.SkillType.ImmunityDuration; break;
+            case 400: value = GameModel.SkillType.PowerUpSpawn; break;
+            case 500: value = GameModel.SkillType.PowerPerCoin; break;
+            case 600: value = GameModel.SkillType.ReducedRespawnCost; break;
+            case 700: value = GameModel.SkillType.ScoreMultiplier; break;
+            case 800: value = GameModel.SkillType.SlowPercent; break;
             default: reader.ThrowEnumException(typeof(GameModel.SkillType), raw); break;
         }
         return value;
@@ -1284,12 +1285,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (obj) {
             case GameModel.TutorialType.None: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case GameModel.TutorialType.TapSpaceToStart: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
-            case GameModel.TutorialType.Update2: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
-            case GameModel.TutorialType.Soba: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
-            case GameModel.TutorialType.Update3: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
-            case GameModel.TutorialType.Christmas: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
-            case GameModel.TutorialType.Haunted: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
+            case GameModel.TutorialType.RoadTurn: ProtoBuf.ProtoWriter.WriteInt32(100, writer); break;
+            case GameModel.TutorialType.RoadSlide: ProtoBuf.ProtoWriter.WriteInt32(200, writer); break;
+            case GameModel.TutorialType.RoadJump: ProtoBuf.ProtoWriter.WriteInt32(300, writer); break;
+            case GameModel.TutorialType.RoadTilt: ProtoBuf.ProtoWriter.WriteInt32(400, writer); break;
+            case GameModel.TutorialType.RoadTap: ProtoBuf.ProtoWriter.WriteInt32(500, writer); break;
+            case GameModel.TutorialType.RoadDoubleTap: ProtoBuf.ProtoWriter.WriteInt32(600, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, obj); break;
         }
     }
@@ -1301,12 +1302,12 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         int raw = reader.ReadInt32();
         switch (raw) {
             case 0: value = GameModel.TutorialType.None; break;
-            case 100: value = GameModel.TutorialType.TapSpaceToStart; break;
-            case 200: value = GameModel.TutorialType.Update2; break;
-            case 300: value = GameModel.TutorialType.Soba; break;
-            case 400: value = GameModel.TutorialType.Update3; break;
-            case 500: value = GameModel.TutorialType.Christmas; break;
-            case 600: value = GameModel.TutorialType.Haunted; break;
+            case 100: value = GameModel.TutorialType.RoadTurn; break;
+            case 200: value = GameModel.TutorialType.RoadSlide; break;
+            case 300: value = GameModel.TutorialType.RoadJump; break;
+            case 400: value = GameModel.TutorialType.RoadTilt; break;
+            case 500: value = GameModel.TutorialType.RoadTap; break;
+            case 600: value = GameModel.TutorialType.RoadDoubleTap; break;
             default: reader.ThrowEnumException(typeof(GameModel.TutorialType), raw); break;
         }
         return value;
@@ -1407,4 +1408,5 @@ public sealed class GameModelSerializer : ProtoBuf.Meta.TypeModel {
         if (obj != null) return Read((GameModel.TutorialType)obj, reader);
         return Read(default(GameModel.TutorialType), reader);
     }
+}
 }

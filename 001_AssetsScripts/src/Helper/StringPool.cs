@@ -15,7 +15,7 @@ namespace Assets.Scripts.Helper
         private static readonly Dictionary<int, string> simpleNumberPool = new Dictionary<int, string>();
         private static readonly Dictionary<int, string> fpsNumberPool = new Dictionary<int, string>();
 
-        public static string GetScoreNumber(int i)
+        public static string GetScoreNumber(this int i)
         {
             string s;
             if (scoreNumberPool.TryGetValue(i, out s))

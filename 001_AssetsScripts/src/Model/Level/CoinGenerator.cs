@@ -81,7 +81,7 @@ namespace Assets.Scripts.Model.Level
 
 		public void UpdateSkills(Dictionary<SkillType, SkillBinding> mapSkills)
 		{
-            int doubleLevel = SerializationHelper.PlayerModel.GetSkill(SkillType.Multiple_2x);
+            int doubleLevel = SerializationHelper.PlayerModel.GetSkill(SkillType.CoinTypeDistance);
 			if (doubleLevel <= 0)
 			{
 				doubleCoinDistance = null;
@@ -91,7 +91,7 @@ namespace Assets.Scripts.Model.Level
 			{
 				// Levels 1 and 2 read the start distance for double coins from
 				// PerPointValues[level - 1]; level 0 disables multi-coins.
-				doubleCoinDistance = mapSkills[SkillType.Multiple_2x].PerPointValues[doubleLevel - 1];
+				doubleCoinDistance = mapSkills[SkillType.CoinTypeDistance].PerPointValues[doubleLevel - 1];
 				tripleCoinDistance = null;
 			}
 			else
@@ -99,8 +99,8 @@ namespace Assets.Scripts.Model.Level
 				// From level 3 on, double coins keep the level-2 distance and the level value
 				// becomes the start distance for triple coins, e.g. level 3 reads
 				// PerPointValues[2].
-				doubleCoinDistance = mapSkills[SkillType.Multiple_2x].PerPointValues[1];
-				tripleCoinDistance = mapSkills[SkillType.Multiple_2x].PerPointValues[doubleLevel - 1];
+				doubleCoinDistance = mapSkills[SkillType.CoinTypeDistance].PerPointValues[1];
+				tripleCoinDistance = mapSkills[SkillType.CoinTypeDistance].PerPointValues[doubleLevel - 1];
 			}
 
 			Debug.Log("doubleCoinDistance: " + (doubleCoinDistance.HasValue ? doubleCoinDistance.Value : -1f) + " @" + doubleLevel);
@@ -110,10 +110,10 @@ namespace Assets.Scripts.Model.Level
 
 		private void UpdatePowerUpDistance(Dictionary<SkillType, SkillBinding> mapSkills)
 		{
-			var perkLevel = SerializationHelper.PlayerModel.GetSkill(SkillType.Perk_Powerups);
+			var perkLevel = SerializationHelper.PlayerModel.GetSkill(SkillType.PowerUpSpawn);
 			// The perk shortens both power-up spacings by a fraction, e.g. a value of 0.2 turns a
 			// 100..200 range into 80..160.
-			var mul = 1f - (perkLevel > 0 ? mapSkills[SkillType.Perk_Powerups].PerPointValues[perkLevel - 1] : 0f);
+			var mul = 1f - (perkLevel > 0 ? mapSkills[SkillType.PowerUpSpawn].PerPointValues[perkLevel - 1] : 0f);
 			powerUpDistanceMin = PowerUpDistanceMin * mul;
 			Debug.Log("powerUpDistanceMin: " + powerUpDistanceMin + " @" + perkLevel);
 			powerUpDistanceMax = PowerUpDistanceMax * mul;

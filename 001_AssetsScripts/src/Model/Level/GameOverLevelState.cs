@@ -61,8 +61,8 @@ namespace Assets.Scripts.Model.Level
             UIEventListener.Get(binding.ButtonGameOverRespawn).onClick = OnRespawnClicked;
             UIEventListener.Get(binding.ButtonGameOverReplay).onClick = OnReplayClicked;
 
-            int kind = playerModel.GetSkill(SkillType.RaisedReviveCoins);
-            SkillBinding skillBinding = this.controller.Player.MapSkills[SkillType.RaisedReviveCoins];
+            int kind = playerModel.GetSkill(SkillType.ReducedRespawnCost);
+            SkillBinding skillBinding = this.controller.Player.MapSkills[SkillType.ReducedRespawnCost];
             // Skill level k takes the discount from PerPointValues[k - 1]; level 0 gets none.
             float reducedPrice = kind == 0 ? 0f : skillBinding.PerPointValues[kind - 1];
             float priceF = 1f + playerModel.Game.RespawnCount - reducedPrice;

@@ -72,7 +72,7 @@ namespace Assets.Scripts.Model.Level
 
             MainModel.Instance.Sounds.UpdateAfterInit();
 
-            PlayerSocialModel playerSocialModel = SerializationHelper.PlayerModel.Social;
+            SocialData playerSocialModel = SerializationHelper.PlayerModel.Social;
             // The query is shown only once; after that the saved auto-login choice is used.
             if (!playerSocialModel.GooglePlusAutoLoginOnce)
             {

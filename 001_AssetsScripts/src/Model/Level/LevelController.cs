@@ -138,7 +138,7 @@ namespace Assets.Scripts.Model.Level
             GameMenuBinding.LabelDistance.text = StringPool.GetScoreNumber(displayedCoins = 0);
             GameMenuBinding.LabelCoins.text = StringPool.GetScoreNumber(displayedDistance = 0);
 
-            SerializationHelper.PlayerModel.Game = SerializationHelper.PlayerModel.NewGame(GameType.Normal);
+            SerializationHelper.PlayerModel.Game = SerializationHelper.PlayerModel.NewGame(GameType.Endless);
             GameId = SerializationHelper.PlayerModel.Game.GameId;
             SerializationHelper.SaveGame();
 

@@ -332,11 +332,11 @@ namespace Assets.Scripts.Model.Level
 			PoolObject tree = Road.RoadModel.ForwardTree;
 			// Walks forward through plain road pieces to the next crossroads. It stops at a piece
 			// that is neither a road nor a crossroads.
-			while (tree && !tree.CrossroadsModel && tree.RoadModel)
+			while (tree != null && !tree.CrossroadsModel && tree.RoadModel)
 			{
 				tree = tree.RoadModel.ForwardTree;
 			}
-			if (!tree || !tree.CrossroadsModel)
+			if (tree == null || !tree.CrossroadsModel)
 				return false;
 			// A turn is accepted only when the crossroads' far point is within the given distance.
 			// A check-only call allows 2 extra units.

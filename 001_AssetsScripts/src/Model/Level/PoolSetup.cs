@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Helper;
+using Assets.Scripts.Runtime;
 using UnityEngine;
 
 namespace Assets.Scripts.Model.Level

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Helper;
+using Assets.Scripts.Model.Player;
 using Assets.Scripts.Runtime;
 using GameModel;
 using UnityEngine;

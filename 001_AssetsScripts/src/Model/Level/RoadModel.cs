@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Helper;
-using Assets.Scripts.Model.Level.Modifiers;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Model.Level
 			binding.SpriteMusic.spriteName = SerializationHelper.PlayerModel.MusicOn ? binding.SpriteSoundOn : binding.SpriteSoundOff;
 			UIEventListener.Get(binding.ButtonTutorial).onClick = this.OnTutorialClicked;
 			// Check mark is shown while any Power tutorial is still incomplete.
-			binding.SpriteCheckTutorial.SetActive(SerializationHelper.PlayerModel.HasIncompletedTutorials(PathType.Power));
+			binding.SpriteCheckTutorial.SetActive(SerializationHelper.PlayerModel.HasIncompletedTutorials(PathType.Road));
 			UIEventListener.Get(binding.ButtonSettingsBack).onClick = this.OnBackClicked;
 		}
 
@@ -66,7 +66,7 @@ namespace Assets.Scripts.Model.Level
 		{
 			// Acts as one toggle: if any are incomplete all are marked done, otherwise all are
 			// reset so tutorials play again.
-			if (SerializationHelper.PlayerModel.HasIncompletedTutorials(PathType.Power))
+			if (SerializationHelper.PlayerModel.HasIncompletedTutorials(PathType.Road))
 			{
 				foreach (TutorialType tutorialType in TutorialTypeExt.All)
 				{
@@ -97,7 +97,7 @@ namespace Assets.Scripts.Model.Level
 
 			this.ignoreEvents = true;
 			// Back leaves through StartNewGame rather than a direct switch to the main menu state.
-			controller.StartNewGame();
+			controller.StartNewGame(false);
 		}
 
 		public override void OnBackPressed()

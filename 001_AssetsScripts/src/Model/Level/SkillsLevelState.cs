@@ -86,7 +86,7 @@ namespace Assets.Scripts.Model.Level
 			}
 			
 			ignoreEvents = true;
-			controller.StartNewGame();
+			controller.StartNewGame(false);
 		}
 
 		public override void OnBackPressed()

@@ -21,7 +21,7 @@ namespace Assets.Scripts.Model.Level
 		public override void PostInitialize()
 		{
 			this.controller.CoinGenerator.UpdateSkills(this.controller.Player.MapSkills);
-			this.controller.Player.SetHorizontalActionState(new StartHorizontalState(this.controller.Player));
+			this.controller.Player.SetHorizontalActionState(new StartHorizontalState(this.controller.Player, true, false));
 
 			// Clears any boost left over from the previous run.
 			this.controller.VelocityBoostTime = 0;

@@ -92,7 +92,7 @@ namespace Assets.Scripts.Model.Level
             if (model.Road == null)
             {
                 model.Road = enterRoadPoolObject;
-                enterRoadPoolObject.Activate(-enterRoadPoolObject.RoadModel.GetWorldFirstPoint(Vector3.zero), Vector3.zero);
+                enterRoadPoolObject.Activate(-enterRoadPoolObject.RoadModel.GetWorldFirstPoint(Vector3.zero), Vector3.zero, null);
                 enterRoadPoolObject.RoadModel.BackTree = null;
             }
             else
@@ -106,11 +106,11 @@ namespace Assets.Scripts.Model.Level
                     PoolObject proxy = prevStrategy.Environment.ProxyPools[EnvironmentId].Pop();
                     prevPoolObject.RoadModel.ForwardTree = proxy;
                     float angle = prevPoolObject.RoadModel.WorldExitAngle;
-                    proxy.Activate(prevPoolObject.RoadModel.GetWorldLastPoint() - proxy.RoadModel.GetWorldFirstPoint(new Vector3(0, angle, 0)), new Vector3(0, angle, 0));
+                    proxy.Activate(prevPoolObject.RoadModel.GetWorldLastPoint() - proxy.RoadModel.GetWorldFirstPoint(new Vector3(0, angle, 0)), new Vector3(0, angle, 0), null);
                     model.AllObjects.Add(proxy);
                     proxy.RoadModel.BackTree = prevPoolObject;
                     proxy.CoinGeneratorState.Copy(prevPoolObject.CoinGeneratorState);
-                    proxy.EnableRendering();
+                    proxy.EnableRendering(true);
                     prevPoolObject = proxy;
                 }
                 prevPoolObject.RoadModel.ForwardTree = enterRoadPoolObject;
@@ -118,7 +118,7 @@ namespace Assets.Scripts.Model.Level
                 // The entry road is rotated by the previous exit angle minus its own enter angle.
                 // For example, an exit of 90 and an enter of 30 gives a yaw of 60, so its start
                 // faces along the previous road.
-                enterRoadPoolObject.Activate(prevPoolObject.RoadModel.GetWorldLastPoint() - enterRoadPoolObject.RoadModel.GetWorldFirstPoint(new Vector3(0, a, 0)), new Vector3(0, a - enterRoadPoolObject.RoadModel.EnterAngle, 0));
+                enterRoadPoolObject.Activate(prevPoolObject.RoadModel.GetWorldLastPoint() - enterRoadPoolObject.RoadModel.GetWorldFirstPoint(new Vector3(0, a, 0)), new Vector3(0, a - enterRoadPoolObject.RoadModel.EnterAngle, 0), null);
                 enterRoadPoolObject.RoadModel.BackTree = prevPoolObject;
                 enterRoadPoolObject.RoadModel.CallGarbageCollector = true;
             }
@@ -134,7 +134,7 @@ namespace Assets.Scripts.Model.Level
             if (enableCoins)
                 model.CoinGenerator.OnPathCreated(enterRoadPoolObject, Environment, model);
             
-            enterRoadPoolObject.EnableRendering();
+            enterRoadPoolObject.EnableRendering(true);
 
             // adding cross and roads
 
@@ -193,7 +193,7 @@ namespace Assets.Scripts.Model.Level
             }
 
             crossroadsObject.Activate(enterRoadObject.RoadModel.GetWorldLastPoint() - crossroadsModel.GetWorldFirstPoint(new Vector3(0, angle, 0)),
-                new Vector3(0, angle, 0));
+                new Vector3(0, angle, 0), null);
 
             enterRoadObject.RoadModel.ForwardTree = crossroadsObject;
 
@@ -243,7 +243,7 @@ namespace Assets.Scripts.Model.Level
                     firstObject = roadObject;
 
                 roadObject.Activate(explosionPoint - roadObject.RoadModel.GetWorldFirstPoint(new Vector3(0, explosionAngle, 0)),
-                    new Vector3(0, explosionAngle - roadObject.RoadModel.EnterAngle, 0));
+                    new Vector3(0, explosionAngle - roadObject.RoadModel.EnterAngle, 0), null);
 
                 strategyPathLength += roadObject.RoadModel.SplineLength;
                 roadObject.StrategyPathLength = strategyPathLength;
@@ -336,7 +336,7 @@ namespace Assets.Scripts.Model.Level
                                 break;
                             }
                         }
-                        else if (trapAction == TrapActionType.Slide && prevTrapAction == TrapActionType.Slide && currentTutorial != TutorialType.SwipeDown)
+                        else if (trapAction == TrapActionType.Slide && prevTrapAction == TrapActionType.Slide && currentTutorial != TutorialType.RoadSlide)
                         {
                             
                         }
@@ -546,25 +546,25 @@ namespace Assets.Scripts.Model.Level
             
             int action;
 
-            if (actions.TryGetValue(TutorialType.SimpleJump, out action))
+            if (actions.TryGetValue(TutorialType.RoadJump, out action))
                 if (action >= 3)
-                    playerModel.CompletedTutorials[TutorialType.SimpleJump] = true;
+                    playerModel.CompletedTutorials[TutorialType.RoadJump] = true;
 
-            if (actions.TryGetValue(TutorialType.LeftRight, out action))
+            if (actions.TryGetValue(TutorialType.RoadTurn, out action))
                 if (action >= 2)
-                    playerModel.CompletedTutorials[TutorialType.LeftRight] = true;
+                    playerModel.CompletedTutorials[TutorialType.RoadTurn] = true;
 
-            if (actions.TryGetValue(TutorialType.SwipeDown, out action))
+            if (actions.TryGetValue(TutorialType.RoadSlide, out action))
                 if (action >= 2)
-                    playerModel.CompletedTutorials[TutorialType.SwipeDown] = true;
+                    playerModel.CompletedTutorials[TutorialType.RoadSlide] = true;
 
-            if (actions.TryGetValue(TutorialType.CoinsRotate, out action))
+            if (actions.TryGetValue(TutorialType.RoadTap, out action))
                 if (action >= 2)
-                    playerModel.CompletedTutorials[TutorialType.CoinsRotate] = true;
+                    playerModel.CompletedTutorials[TutorialType.RoadTap] = true;
 
-            if (actions.TryGetValue(TutorialType.Chasm, out action))
+            if (actions.TryGetValue(TutorialType.RoadTilt, out action))
                 if (action >= 2)
-                    playerModel.CompletedTutorials[TutorialType.Chasm] = true;
+                    playerModel.CompletedTutorials[TutorialType.RoadTilt] = true;
 
             int roadDoubleTapAction;
 
@@ -572,16 +572,16 @@ namespace Assets.Scripts.Model.Level
                 if (roadDoubleTapAction >= 1)
                     playerModel.CompletedTutorials[TutorialType.RoadDoubleTap] = true;
 
-            if (!playerModel.IsTutorialCompleted(TutorialType.SimpleJump))
-                currentTutorial = TutorialType.SimpleJump;
-            else if (!playerModel.IsTutorialCompleted(TutorialType.LeftRight))
-                currentTutorial = TutorialType.LeftRight;
-            else if (!playerModel.IsTutorialCompleted(TutorialType.SwipeDown))
-                currentTutorial = TutorialType.SwipeDown;
-            else if (!playerModel.IsTutorialCompleted(TutorialType.CoinsRotate))
-                currentTutorial = TutorialType.CoinsRotate;
-            else if (!playerModel.IsTutorialCompleted(TutorialType.Chasm))
-                currentTutorial = TutorialType.Chasm;
+            if (!playerModel.IsTutorialCompleted(TutorialType.RoadJump))
+                currentTutorial = TutorialType.RoadJump;
+            else if (!playerModel.IsTutorialCompleted(TutorialType.RoadTurn))
+                currentTutorial = TutorialType.RoadTurn;
+            else if (!playerModel.IsTutorialCompleted(TutorialType.RoadSlide))
+                currentTutorial = TutorialType.RoadSlide;
+            else if (!playerModel.IsTutorialCompleted(TutorialType.RoadTap))
+                currentTutorial = TutorialType.RoadTap;
+            else if (!playerModel.IsTutorialCompleted(TutorialType.RoadTilt))
+                currentTutorial = TutorialType.RoadTilt;
             else if (currentTutorial != TutorialType.RoadDoubleTap)
             {
                 currentTutorial = TutorialType.RoadDoubleTap;
@@ -593,8 +593,8 @@ namespace Assets.Scripts.Model.Level
 
             // Each road built during the Chasm tutorial counts as one Chasm action, so it
             // completes after two builds.
-            if (currentTutorial == TutorialType.Chasm)
-                controller.IncrementTutorialAction(TutorialType.Chasm);
+            if (currentTutorial == TutorialType.RoadTilt)
+                controller.IncrementTutorialAction(TutorialType.RoadTilt);
         }
 
         public void OnSwitchToRoad()
@@ -623,15 +623,15 @@ namespace Assets.Scripts.Model.Level
         {
             switch (currentTutorial)
             {
-                case TutorialType.SimpleJump:
+                case TutorialType.RoadJump:
                     return 0;
-                case TutorialType.LeftRight:
+                case TutorialType.RoadTurn:
                     return 1;
-                case TutorialType.SwipeDown:
+                case TutorialType.RoadSlide:
                     return 2;
-                case TutorialType.CoinsRotate:
+                case TutorialType.RoadTap:
                     return 3;
-                case TutorialType.Chasm:
+                case TutorialType.RoadTilt:
                     return 4;
                 case TutorialType.RoadDoubleTap:
                     return 5;

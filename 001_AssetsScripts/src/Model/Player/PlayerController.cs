@@ -543,7 +543,7 @@ namespace Assets.Scripts.Model.Player
             if (IsTutorial)
             {
                 TutorialMenuBinding.MapItems[Assets.Scripts.Runtime.TutorialKey.RoadDoubleTap].Deactivate(false);
-                IncrementTutorialAction(TutorialType.PowerUpActivation);
+                IncrementTutorialAction(TutorialType.RoadDoubleTap);
             }
 
             state.Energy = 0;
@@ -572,18 +572,18 @@ namespace Assets.Scripts.Model.Player
 
             switch (type)
             {
-                case PowerUpType.RoubleShower:
+                case PowerUpType.CurrencyGreater:
                     Assets.Scripts.Helper.SerializationHelper.PlayerModel.CurrencyGreater += amplified ? 3 : 1; // set model property
                     Assets.Scripts.Helper.SerializationHelper.SaveGame(); // save change right away
                     return 2.5f; // just dummy value
-                case PowerUpType.Boost:
+                case PowerUpType.Immunity:
                     return Level.ApplyVelocityBoost(MaxVelocityBoostTime * effectMultiplier);
                 case PowerUpType.Magnet:
                     return ApplyMagnetBoost(MaxMagnetTime * effectMultiplier);
-                case PowerUpType.ScoreShower:
+                case PowerUpType.Currency:
                     AddCurrency(UnityEngine.Mathf.RoundToInt(50 * effectMultiplier)); // add directly to currency value, since score values are not visible until the end of the level
                     return 2.5f; // just dummy value
-                case PowerUpType.EnergyShower:
+                case PowerUpType.Energy:
                     if (doubleTap) UnityEngine.Debug.LogError("activating energy power up by double tap is pointless");
                     AddEnergy(50 * EnergyPerPick);
                     return 0f;
@@ -631,10 +631,10 @@ namespace Assets.Scripts.Model.Player
 
         public float GetScoreCoeff()
         {
-            var level = Assets.Scripts.Helper.SerializationHelper.PlayerModel.GetSkill(SkillType.ScoreAmplification);
+            var level = Assets.Scripts.Helper.SerializationHelper.PlayerModel.GetSkill(SkillType.ScoreMultiplier);
             // Skill level n reads PerPointValues[n-1]; level 0 adds nothing. E.g. level 2 with
             // value 0.2 gives 1.2.
-            return 1 + (level == 0 ? 0 : MapSkills[SkillType.ScoreAmplification].PerPointValues[level - 1]);
+            return 1 + (level == 0 ? 0 : MapSkills[SkillType.ScoreMultiplier].PerPointValues[level - 1]);
         }
     }
 }

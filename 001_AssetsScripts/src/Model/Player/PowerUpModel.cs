@@ -44,11 +44,11 @@ namespace Assets.Scripts.Model.Player
             {
                 return;
             }
-            MainModel.Instance.PlayerController.ActivatePowerUp(Type);
+            MainModel.Instance.PlayerController.ActivatePowerUp(Type, false);
             // Detach from the road before returning to the pool, so the road no longer holds a
             // pooled object.
             ParentRoad.RoadModel.Children.Remove(PoolObject);
-            PoolObject.ReturnToPool();
+            PoolObject.ReturnToPool(false);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Assets.Scripts.Model.Player
 					// The swipe is cleared before the turn is processed, so it is handled only
 					// once whatever the turn result.
 					controller.MotionType = UserMotionType.None;
-					controller.Level.Model.ProcessTurnMotion(motionType, controller.TurnMotionDistance);
+					controller.Level.Model.ProcessTurnMotion(motionType, controller.TurnMotionDistance, false);
 					break;
 			}
 

@@ -85,25 +85,25 @@ namespace Assets.Scripts.Model.Player
         /// </summary>
         private void SetupSkillValues(PlayerModel playerModel)
         {
-            SkillBinding skill = controller.MapSkills[SkillType.Magnet];
-            int magnetSkill = playerModel.GetSkill(SkillType.Magnet);
+            SkillBinding skill = controller.MapSkills[SkillType.MagnetDuration];
+            int magnetSkill = playerModel.GetSkill(SkillType.MagnetDuration);
             controller.MaxMagnetTime = skill.BaseValue + (magnetSkill > 0 ? skill.PerPointValues[magnetSkill - 1] : 0);
             Debug.Log("MaxMagnetTime: " + controller.MaxMagnetTime + " @" + magnetSkill);
 
-            int energySkill = playerModel.GetSkill(SkillType.Energy);
-            SkillBinding binding = controller.MapSkills[SkillType.Energy];
+            int energySkill = playerModel.GetSkill(SkillType.PowerPerCoin);
+            SkillBinding binding = controller.MapSkills[SkillType.PowerPerCoin];
             // Energy is multiplicative. With BaseValue 10 and a per-point value of 0.2, each pick
             // gives 12.
             controller.EnergyPerPick = binding.BaseValue * (1 + (energySkill > 0 ? binding.PerPointValues[energySkill - 1] : 0));
             Debug.Log("EnergyPerPick: " + controller.EnergyPerPick + " @" + energySkill);
 
-            int slowSkill = playerModel.GetSkill(SkillType.ImmuneSlow);
-            SkillBinding slowBinding = controller.MapSkills[SkillType.ImmuneSlow];
+            int slowSkill = playerModel.GetSkill(SkillType.SlowPercent);
+            SkillBinding slowBinding = controller.MapSkills[SkillType.SlowPercent];
             controller.SlowFactor = slowBinding.BaseValue + (slowSkill > 0 ? slowBinding.PerPointValues[slowSkill - 1] : 0);
             Debug.Log("SlowFactor: " + controller.SlowFactor + " @" + slowSkill);
 
-            int boostSkill = playerModel.GetSkill(SkillType.VelocityBoost);
-            SkillBinding velocityBinding = controller.MapSkills[SkillType.VelocityBoost];
+            int boostSkill = playerModel.GetSkill(SkillType.ImmunityDuration);
+            SkillBinding velocityBinding = controller.MapSkills[SkillType.ImmunityDuration];
             controller.MaxVelocityBoostTime = velocityBinding.BaseValue + (boostSkill > 0 ? velocityBinding.PerPointValues[boostSkill - 1] : 0);
             Debug.Log("MaxVelocityBoostTime: " + controller.MaxVelocityBoostTime + " @" + boostSkill);
         }

@@ -1,4 +1,5 @@
 using Assets.Scripts.Helper;
+using Assets.Scripts.Model.Common;
 using Assets.Scripts.Model.Level;
 using Assets.Scripts.Runtime;
 using UnityEngine;
@@ -18,11 +19,11 @@ namespace Assets.Scripts.Model.Player
             // cleared.
             controller.TutorialMenuBinding.Deactivate();
 
-            controller.TutorialActions[TutorialType.Turn] = 0;
-            controller.TutorialActions[TutorialType.Slide] = 0;
-            controller.TutorialActions[TutorialType.Jump] = 0;
-            controller.TutorialActions[TutorialType.Tap] = 0;
-            controller.TutorialActions[TutorialType.Tilt] = 0;
+            controller.TutorialActions[TutorialType.RoadTurn] = 0;
+            controller.TutorialActions[TutorialType.RoadSlide] = 0;
+            controller.TutorialActions[TutorialType.RoadJump] = 0;
+            controller.TutorialActions[TutorialType.RoadTap] = 0;
+            controller.TutorialActions[TutorialType.RoadTilt] = 0;
         }
 
         public override void Update(float deltaTime)
@@ -54,7 +55,7 @@ namespace Assets.Scripts.Model.Player
 
         private void ProcessSlide(PlayerModel playerModel)
         {
-            if (!playerModel.IsTutorialCompleted(TutorialType.Slide))
+            if (!playerModel.IsTutorialCompleted(TutorialType.RoadSlide))
             {
                 Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Slide);
                 // The hint shows only when a matching trap lies ahead within slide distance. The
@@ -66,12 +67,12 @@ namespace Assets.Scripts.Model.Player
             {
                 ShowIndicator(TutorialKey.RoadSlide, false);
             }
-            if (controller.MotionType == UserMotionType.SwipeDown) controller.IncrementTutorialAction(TutorialType.Slide);
+            if (controller.MotionType == UserMotionType.SwipeDown) controller.IncrementTutorialAction(TutorialType.RoadSlide);
         }
 
         private void ProcessJump(PlayerModel playerModel)
         {
-            if (!playerModel.IsTutorialCompleted(TutorialType.Jump))
+            if (!playerModel.IsTutorialCompleted(TutorialType.RoadJump))
             {
                 Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Jump);
                 // The jump hint appears 2 units earlier than the jump distance. The tilt and tap
@@ -82,12 +83,12 @@ namespace Assets.Scripts.Model.Player
             {
                 ShowIndicator(TutorialKey.RoadJump, false);
             }
-            if (controller.MotionType == UserMotionType.SwipeUp) controller.IncrementTutorialAction(TutorialType.Jump);
+            if (controller.MotionType == UserMotionType.SwipeUp) controller.IncrementTutorialAction(TutorialType.RoadJump);
         }
 
         private void ProcessTilt(PlayerModel playerModel)
         {
-            if (!playerModel.IsTutorialCompleted(TutorialType.Tilt))
+            if (!playerModel.IsTutorialCompleted(TutorialType.RoadTilt))
             {
                 Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Tilt);
                 ShowIndicator(TutorialKey.RoadTilt, vector.HasValue && vector.Value.magnitude <= controller.JumpDistance + 5);
@@ -100,7 +101,7 @@ namespace Assets.Scripts.Model.Player
 
         private bool ProcessTap(PlayerModel playerModel)
         {
-            if (!playerModel.IsTutorialCompleted(TutorialType.Tap))
+            if (!playerModel.IsTutorialCompleted(TutorialType.RoadTap))
             {
                 Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Tap);
                 ShowIndicator(TutorialKey.RoadTap, vector.HasValue && vector.Value.magnitude <= controller.JumpDistance + 5);
@@ -122,7 +123,7 @@ namespace Assets.Scripts.Model.Player
                 if (controller.SecondaryMotionType == UserMotionType.Tap)
                     controller.SecondaryMotionType = UserMotionType.None;
 
-                controller.IncrementTutorialAction(TutorialType.Tap);
+                controller.IncrementTutorialAction(TutorialType.RoadTap);
                 return true;
             }
             return false;
@@ -130,7 +131,7 @@ namespace Assets.Scripts.Model.Player
 
         private bool ProcessTurn(PlayerModel playerModel)
         {
-            if (!playerModel.IsTutorialCompleted(TutorialType.Turn))
+            if (!playerModel.IsTutorialCompleted(TutorialType.RoadTurn))
             {
                 // These calls pass true as the third argument and are used only to choose which
                 // turn hint to show. The real turn is processed below without that argument.
@@ -164,9 +165,9 @@ namespace Assets.Scripts.Model.Player
 
                 // Only a turn that succeeds counts toward the tutorial, but any left or right
                 // swipe is consumed.
-                if (controller.Level.Model.ProcessTurnMotion(motionType, controller.TurnMotionDistance))
+                if (controller.Level.Model.ProcessTurnMotion(motionType, controller.TurnMotionDistance, false))
                 {
-                    controller.IncrementTutorialAction(TutorialType.Turn);
+                    controller.IncrementTutorialAction(TutorialType.RoadTurn);
                 }
 
                 return true;

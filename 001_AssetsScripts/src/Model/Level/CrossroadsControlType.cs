@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Model.Level
+{
+    /// <summary>
+    /// How the runner chooses an exit of a crossroads.
+    /// </summary>
+    public enum CrossroadsControlType
+    {
+        Swipe
+    }
+}
