@@ -126,6 +126,10 @@ namespace Host
             Console.WriteLine("labels: " + string.Join("; ", Object.FindObjectsOfType<UILabel>().Select(l => l.name + "=" + l.text)));
             Console.WriteLine("sprites: " + string.Join("; ", Object.FindObjectsOfType<UISprite>().Select(s => s.name + "=" + s.spriteName)));
             var state = typeof(LevelController).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scene.Level);
+            var road = Scene.Level.Model == null ? null : Scene.Level.Model.Road;
+            while (road != null && road.RoadModel) road = road.RoadModel.ForwardTree;
+            if (road != null) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "crossroads: exits={0} at {1:0.0}",
+                road.CrossroadsModel.ActiveDirections, road.Transform.TransformPoint(road.CrossroadsModel.MinPoint).magnitude));
             var model = SerializationHelper.PlayerModel;
             var game = model.Game;
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
