@@ -65,9 +65,9 @@ namespace Assets.Scripts.Helper
         }
 
         /// <summary>
-        /// Remove reference to the top value in the queue.
+        /// Remove reference to the first value in the queue; the rest move down one place.
         /// </summary>
-        /// <returns>Top value.</returns>
+        /// <returns>First value.</returns>
         /// <exception cref="InvalidOperationException">If the queue is empty.</exception>
         public T Dequeue()
         {
@@ -75,7 +75,11 @@ namespace Assets.Scripts.Helper
             if (index <= 0)
                 throw new InvalidOperationException(this.GetType() + " is empty");
 
-            return array[--index];
+            var value = array[0];
+            index--;
+            for (var i = 0; i < index; i++)
+                array[i] = array[i + 1];
+            return value;
         }
     }
 }
