@@ -120,11 +120,12 @@ namespace Host
             var servicesMenu = Go("Game Services Menu", uiRoot.transform, gui).AddComponent<GameServicesMenuBinding>();
             Fill(servicesMenu, "Panel: ButtonYes ButtonNo; Grid: ButtonGooglePlus ButtonLeaderboards ButtonAchievements ButtonFacebook; ButtonGooglePlus: IconGooglePlusStatus");
             servicesMenu.Grid.transform.parent = mainMenu.Panel.transform;
+            servicesMenu.IconGooglePlusStatus.AddComponent<UISprite>().spriteName = "status_signed_out";
 
             var facebook = Go("Facebook", uiRoot.transform, gui).AddComponent<FacebookController>();
             facebook.ButtonLogin = Go("ButtonLogin", servicesMenu.ButtonFacebook.transform, gui);
             facebook.ButtonLogin.AddComponent<BoxCollider>();
-            facebook.IconLoginStatus = Go("IconLoginStatus", facebook.ButtonLogin.transform, gui);
+            facebook.IconLoginStatus = Sprite("IconLoginStatus", facebook.ButtonLogin.transform, "status_signed_out");
             facebook.Grid = servicesMenu.Grid;
 
             var tutorialMenu = gameMenu.PanelTutorial.AddComponent<TutorialMenuBinding>();
