@@ -17,12 +17,16 @@ namespace Assets.Scripts.Model.Player
         {
             Assets.Scripts.Runtime.Sounds.PlaySound("Death Abyss");
 
+            // The game-over state is made while the runner still tells whether this is the
+            // tutorial; the falling states don't keep that.
+            var gameOverState = controller.Level.CreateGameOverState();
+
             // Both states are switched before the level enters game over, so IsGameOver already
             // holds when the level reacts.
             controller.SetVerticalActionState(new GameOverVerticalState(controller));
             controller.SetHorizontalActionState(new MoveToFallDownHorizontalState(controller, position));
 
-            controller.Level.SetState(controller.Level.CreateGameOverState());
+            controller.Level.SetState(gameOverState);
         }
 
         public virtual void ObstacleCollision()
