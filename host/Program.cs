@@ -125,6 +125,7 @@ namespace Host
                 .Where(t => t.name.StartsWith("Panel") || t.name.StartsWith("Window")).Select(t => t.parent.name + "/" + t.name)));
             Console.WriteLine("labels: " + string.Join("; ", Object.FindObjectsOfType<UILabel>().Select(l => l.name + "=" + l.text)));
             Console.WriteLine("sprites: " + string.Join("; ", Object.FindObjectsOfType<UISprite>().Select(s => s.name + "=" + s.spriteName)));
+            Console.WriteLine("effects: " + string.Join(", ", Object.FindObjectsOfType<ParticleSystem>().Where(p => p.isPlaying).Select(p => p.name)));
             var state = typeof(LevelController).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scene.Level);
             var road = Scene.Level.Model == null ? null : Scene.Level.Model.Road;
             while (road != null && road.RoadModel) road = road.RoadModel.ForwardTree;

@@ -251,8 +251,9 @@ namespace Host
             level.AccelerationNormal = 0.1f;
             level.AccelerationHardcore = 0.3f;
             level.VelocityBoost = 30f;
-            level.CameraMenuPosition = new Vector3(0f, 1.2f, 5f);
-            level.CameraMenuRotation = new Vector3(0f, 180f, 0f);
+            // In the menu the runner faces back, toward the camera, which looks at his middle.
+            level.CameraMenuPosition = new Vector3(0f, 1.25f, -5f);
+            level.CameraMenuRotation = Vector3.zero;
             level.CameraGamePosition = new Vector3(0f, 3f, -5f);
             level.CameraGameRotation = new Vector3(15f, 0f, 0f);
             repeater.Camera.transform.position = level.CameraMenuPosition;
