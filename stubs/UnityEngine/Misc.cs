@@ -73,7 +73,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
