@@ -38,6 +38,20 @@ namespace Tests
             get { return string.Join("\n", lines); }
         }
 
+        /// <summary>A later launch, run to the main menu, on a saved profile that edit sets up.</summary>
+        public static HostProcess Launch(Action<PlayerModel> edit, string locale = null)
+        {
+            var model = new PlayerModel(true);
+            model.Social.GooglePlusAutoLoginOnce = true;
+            edit(model);
+            var path = NewDataPath();
+            Directory.CreateDirectory(path);
+            using (var file = File.Create(Path.Combine(path, "thief.data"))) new GameModelSerializer().Serialize(file, model);
+            var host = new HostProcess(path, locale);
+            host.Send("frames 120");
+            return host;
+        }
+
         public static string NewDataPath()
         {
             return Path.Combine(Path.GetTempPath(), "runner-tests", Guid.NewGuid().ToString("N"));

@@ -23,16 +23,11 @@ namespace Tests
         // Launches on a saved profile past the first launch, tutorials done, edited.
         private static HostProcess Launch(Action<PlayerModel> edit = null)
         {
-            var model = new PlayerModel(true);
-            model.Social.GooglePlusAutoLoginOnce = true;
-            foreach (var t in TutorialTypeExt.All) model.CompletedTutorials[t] = true;
-            if (edit != null) edit(model);
-            var path = HostProcess.NewDataPath();
-            Directory.CreateDirectory(path);
-            using (var stream = File.Create(Path.Combine(path, "thief.data"))) new GameModelSerializer().Serialize(stream, model);
-            var host = new HostProcess(path);
-            host.Send("frames 120");
-            return host;
+            return HostProcess.Launch(model =>
+            {
+                foreach (var t in TutorialTypeExt.All) model.CompletedTutorials[t] = true;
+                if (edit != null) edit(model);
+            });
         }
 
         private static ScoreData Scores(params float[] scores)

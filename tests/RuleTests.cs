@@ -476,16 +476,11 @@ public class RuleHostTests
 {
     private static HostProcess Host(Action<PlayerModel> change)
     {
-        var m = new PlayerModel(true);
-        foreach (var t in TutorialTypeExt.All) m.CompletedTutorials[t] = true;
-        m.Social.GooglePlusAutoLoginOnce = true;
-        change(m);
-        var path = HostProcess.NewDataPath();
-        Directory.CreateDirectory(path);
-        using (var file = File.Create(Path.Combine(path, "thief.data"))) new GameModelSerializer().Serialize(file, m);
-        var host = new HostProcess(path);
-        host.Send("frames 120");
-        return host;
+        return HostProcess.Launch(m =>
+        {
+            foreach (var t in TutorialTypeExt.All) m.CompletedTutorials[t] = true;
+            change(m);
+        });
     }
 
     private static string GameOverLabels(HostProcess host)

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GameModel;
-using GameSerializer;
 using Xunit;
 using S = System.Collections.Generic.Dictionary<string, string>;
 using T = GameModel.TutorialType;
@@ -29,17 +27,9 @@ namespace Tests
         /// <summary>A host at the main menu: a fresh profile (sign-in declined) or one the seed sets up.</summary>
         private static HostProcess Menu(Action<PlayerModel> seed = null, string locale = null)
         {
-            string data = null;
-            if (seed != null)
-            {
-                Directory.CreateDirectory(data = HostProcess.NewDataPath());
-                var model = new PlayerModel(true);
-                model.Social.GooglePlusAutoLoginOnce = true;
-                seed(model);
-                using (var file = File.Create(Path.Combine(data, "thief.data"))) new GameModelSerializer().Serialize(file, model);
-            }
-            var host = new HostProcess(data, locale);
-            host.Send("frames 120", seed == null ? "click ButtonNo" : "frames 1");
+            if (seed != null) return HostProcess.Launch(seed, locale);
+            var host = new HostProcess(null, locale);
+            host.Send("frames 120", "click ButtonNo");
             return host;
         }
 
