@@ -77,9 +77,13 @@ namespace Tests
         /// <summary>The screen as `show` prints it: panels, labels, sprites, crossroads, run.</summary>
         public Dictionary<string, string> Show()
         {
-            var from = lines.Count;
-            Send();
-            return lines.Skip(from).Where(l => l.Contains(": ") && !l.StartsWith(">"))
+            return Screen(Send());
+        }
+
+        /// <summary>The last screen in printed output, by its keys.</summary>
+        public static Dictionary<string, string> Screen(string output)
+        {
+            return output.Split('\n').Where(l => l.Contains(": ") && !l.StartsWith(">"))
                 .Select(l => l.Split(new[] { ": " }, 2, StringSplitOptions.None))
                 .GroupBy(p => p[0]).ToDictionary(g => g.Key, g => g.Last()[1]);
         }

@@ -53,8 +53,7 @@ namespace Tests
 
         private static S Do(HostProcess host, params string[] commands) => Screen(host.Send(commands));
 
-        private static S Screen(string output) => output.Split('\n').Where(l => l.Contains(": ") && !l.StartsWith(">"))
-            .Select(l => l.Split(new[] { ": " }, 2, StringSplitOptions.None)).GroupBy(p => p[0]).ToDictionary(g => g.Key, g => g.Last()[1]);
+        private static S Screen(string output) => HostProcess.Screen(output);
 
         private static string State(S s) => Regex.Match(s["run"], "state=(\\w+)").Groups[1].Value;
 
