@@ -19,11 +19,11 @@ namespace Host
     /// </summary>
     public static class Scene
     {
-        /// <summary>The project's layers, from 8 on, as Constants names them.</summary>
+        /// <summary>The project's layers, from 8 on, as Constants names them, and the magnet's.</summary>
         public static readonly string[] Layers =
         {
             "Player", "Pick Up", "Power Up", "GUI", "Trap Forward Obstacle", "Trap Abyss",
-            "Trap Bottom Knives", "Trap Side Knives", "Trap Fire", "Tap Target"
+            "Trap Bottom Knives", "Trap Side Knives", "Trap Fire", "Tap Target", "Magnet"
         };
 
         public static GameObject Main;
@@ -34,6 +34,8 @@ namespace Host
         public static void Build()
         {
             for (var i = 0; i < Layers.Length; i++) LayerMask.SetLayerName(8 + i, Layers[i]);
+            // The physics settings: the magnet meets only coins.
+            for (var i = 0; i < 32; i++) Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Magnet"), i, i != LayerMask.NameToLayer("Pick Up"));
             Screen.SetResolution(720, 1280, true);
 
             // MainModel first: its Start must run before the other scripts'.
@@ -171,7 +173,9 @@ namespace Host
             var shadow = Go("Shadow", root.transform, layer);
             player.ShadowTransform = shadow.transform;
             player.ShadowRoot = shadow;
-            player.MagnetRoot = Go("Magnet", root.transform, layer);
+            // The magnet's wide box, part of the runner's body, reaches the three coin lanes ahead.
+            player.MagnetRoot = Go("Magnet", root.transform, LayerMask.NameToLayer("Magnet"));
+            Box(player.MagnetRoot, new Vector3(0f, 1f, 3f), new Vector3(6f, 4f, 8f), false);
             player.SlideEffectLeft = Go("Slide Dust Left", root.transform, layer).AddComponent<ParticleSystem>();
             player.SlideEffectRight = Go("Slide Dust Right", root.transform, layer).AddComponent<ParticleSystem>();
             player.BodyExplosion = Go("Body Explosion", root.transform, layer).AddComponent<ParticleSystem>();

@@ -210,11 +210,14 @@ namespace Tests
             Assert.True(Running(s), s["run"] + " " + s["crossroads"]);
         }
 
-        // 7. Coins and power-ups on the road (this seed's road holds a gem and an energy power-up early on).
-        [Fact]
-        public void CoinsAndPowerUpsOnTheRoadAreCollected()
+        // 7. Coins and power-ups on the road (this seed's road holds a gem and an energy power-up early on);
+        // the coin line left of the runner before the pit at 280 is passed by, unless the magnet pulls it in.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CoinsAndPowerUpsOnTheRoadAreCollected(bool magnet)
         {
-            using var host = Run();
+            using var host = Run(From(T.None, m => (m.SelectedPowerUp, m.PurchasedPowerUp[PowerUpType.Magnet]) = (PowerUpType.Magnet, true)));
             var s = Play(host, x => Num(x, "coins") >= 5);
             var coins = (int) Num(s, "coins");
             Assert.Equal(250 + coins, Num(s, "currency"));
@@ -224,6 +227,11 @@ namespace Tests
             Assert.Equal(250 + coins, Num(s, "currency"));
             Assert.Equal(6, Num(s, "greater"));
             Assert.True(Num(s, "energy") == 100 && coins < 50, s["run"]);
+            coins = (int) Num(Play(host, x => Num(x, "distance") > 264), "coins");
+            if (magnet) host.Send("doubletap");
+            s = Play(host, x => Num(x, "distance") > 278);
+            Assert.True(magnet ? Num(s, "coins") >= coins + 3 : Num(s, "coins") == coins, s["run"]);
+            coins = (int) Num(s, "coins");
             host.Send("pause");
             var save = host.ReadSave();
             Assert.Equal(250 + coins, save.CurrencyMainLifetime);

@@ -1,4 +1,4 @@
-// Part of the UnityEngine stand-in (a plain headless stand-in for the engine, written from the game's callers): raycasts against collider bounds, layers.
+// Part of the UnityEngine stand-in (a plain headless stand-in for the engine, written from the game's callers): raycasts against collider bounds, layers and their collision matrix.
 using System;
 
 namespace UnityEngine
@@ -56,6 +56,17 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // Unity's layer collision matrix: bit b of ignored[a] set when layers a and b don't meet.
+        private static readonly int[] ignored = new int[32];
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignored[layer1] |= 1 << layer2; ignored[layer2] |= 1 << layer1; }
+            else { ignored[layer1] &= ~(1 << layer2); ignored[layer2] &= ~(1 << layer1); }
+        }
+
+        internal static bool Ignores(int layer1, int layer2) { return (ignored[layer1] & (1 << layer2)) != 0; }
+
         public static bool Raycast(Ray ray, float distance, int layerMask)
         {
             RaycastHit hit;

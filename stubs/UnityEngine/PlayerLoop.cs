@@ -326,7 +326,7 @@ namespace UnityEngine
         /// <summary>
         /// OnTriggerEnter(trigger) to the behaviours of a live rigidbody's object when one of its
         /// solid colliders, on it or on its children as in Unity's compound bodies, starts to
-        /// overlap an enabled trigger collider (world bounds).
+        /// overlap an enabled trigger collider (world bounds) on a layer that its layer meets.
         /// </summary>
         private static void CheckTriggers()
         {
@@ -349,7 +349,7 @@ namespace UnityEngine
                     Bounds b = solid.bounds;
                     foreach (var (trigger, tb) in triggers)
                     {
-                        if (trigger.gameObject == owner || !b.Intersects(tb)) continue;
+                        if (trigger.gameObject == owner || Physics.Ignores(solid.gameObject.layer, trigger.gameObject.layer) || !b.Intersects(tb)) continue;
                         next.Add((solid, trigger));
                         if (!touching.Contains((solid, trigger))) entered.Add((owner, trigger));
                     }
