@@ -331,7 +331,7 @@ namespace Host
                 EmptyDistanceMin = 8f, EmptyDistanceMax = 16f, CountMin = 5, CountMax = 8,
                 CoinY = 0.9f, CoinSlideY = 0.5f, CoinLaneOffset = 1.2f,
                 PowerUps = PowerUpTypeExt.All.Select(PowerUpPrefab).ToArray(),
-                PowerUpY = 1f, PowerUpDistanceMin = 40f, PowerUpDistanceMax = 80f,
+                PowerUpY = 1.5f, PowerUpDistanceMin = 40f, PowerUpDistanceMax = 80f,
                 SingleCoins = new[] { CoinPrefab("Coin") }, DoubleCoins = new[] { CoinPrefab("Double Coin") }, TripleCoins = new[] { CoinPrefab("Triple Coin") }
             };
             return level;
@@ -483,7 +483,7 @@ namespace Host
             var go = Go("PowerUp " + type, assets, layer);
             var powerUp = go.AddComponent<PowerUpModel>();
             powerUp.Type = type;
-            Box(go, Vector3.zero, new Vector3(1f, 1f, 1f), true);
+            Box(go, Vector3.zero, new Vector3(1f, 2f, 1f), true);
             go.AddComponent<Rigidbody>().isKinematic = true;
             var icon = Go("Icon", go.transform, layer);
             icon.AddComponent<MeshRenderer>();

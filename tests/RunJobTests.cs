@@ -238,6 +238,16 @@ namespace Tests
             Assert.Equal(coins, save.Game.CollectedCoins);
         }
 
+        [Fact]
+        public void PowerUpIsPickedUpAtTheTopOfAJump()
+        {
+            using var host = Run();
+            Play(host, x => Num(x, "distance") > 64.5f); // the gem lies 6 ahead
+            var output = host.Send("swipe up", "frames 60");
+            Assert.Contains("PlayOneShot Power Gems", output);
+            Assert.Equal(6, Num(Screen(output), "greater"));
+        }
+
         // 8. Double tap: nothing below a full meter; then the selected power, amplified by a spent charge; the meter's sprites.
         [Theory]
         [InlineData(PowerUpType.Currency, 0, "currency", 50)]
