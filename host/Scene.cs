@@ -111,7 +111,8 @@ namespace Host
 
             var gameMenu = Go("Game Menu", uiRoot.transform, gui).AddComponent<GameMenuBinding>();
             Fill(gameMenu, "Panel: ButtonPause SpritePower LabelDistance LabelCoins BestScorePopup PanelTutorial;" +
-                           "PanelGameOver: ButtonGameOverRespawn LabelGameOverCoins LabelGameOverPrice ButtonGameOverQuit WindowGameOverResults ButtonGameOverReplay LabelGameOverDistance LabelGameOverGems;" +
+                           "PanelGameOver: ButtonGameOverRespawn LabelGameOverCoins ButtonGameOverQuit WindowGameOverResults ButtonGameOverReplay;" +
+                           "WindowGameOverResults: LabelGameOverDistance LabelGameOverGems; ButtonGameOverRespawn: LabelGameOverPrice;" +
                            "ButtonGameOverQuit: LabelGameOverQuit");
             Go("Best Score Tween", gameMenu.BestScorePopup.transform, gui).AddComponent<UITweener>();
             Go("Best Score Text", gameMenu.BestScorePopup.transform, gui).AddComponent<UILabel>().text = "New best!";

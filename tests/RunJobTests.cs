@@ -173,7 +173,7 @@ namespace Tests
             var s = Play(host, x => Num(x, "distance") > 20, skip: "Turn");
             Assert.Contains("hardcore=" + hardcore, s["run"]);
             Assert.InRange(Num(s, "velocity"), hardcore ? 10.5f : 10.1f, hardcore ? 11f : 10.3f);
-            Crash(host);
+            Assert.Equal(hardcore, !Crash(host)["labels"].Contains("LabelGameOverPrice"));
             Assert.Equal(hardcore, host.Send("click ButtonGameOverRespawn").Contains("nothing to click"));
             var save = host.ReadSave();
             Assert.InRange(save.DistanceScore.Get(), 25, 29);
