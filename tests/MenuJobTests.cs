@@ -342,7 +342,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// Jobs 21 and 23 where the host prints no effect: the components on objects of their own in
+    /// Job 23 where the host prints no effect: the components on objects of their own in
     /// this process. The engine stand-in is one static world, so these run alone; their objects
     /// are switched off and the statics they touch put back afterwards.
     /// </summary>
@@ -372,48 +372,6 @@ namespace Tests
             else go.transform.parent = parent;
             go.transform.position = position;
             return go;
-        }
-
-        [Fact]
-        public void SoundsFollowMusicAndSoundSettingsAndMuteWhilePaused()
-        {
-            var model = SerializationHelper.PlayerModel;
-            bool music = model.MusicOn, sound = model.SoundOn;
-            var volume = AudioListener.volume;
-            try
-            {
-                model.MusicOn = model.SoundOn = true;
-                var go = Make("Sounds");
-                var sounds = go.AddComponent<Sounds>();
-                sounds.SoundBinding = new[] { new SoundBinding { Id = "Coin", Group = "Coin", Clip = new AudioClip("Coin"), Delay = 0.05f } };
-                sounds.Music = new AudioClip("Music");
-                go.SetActive(true);
-                Engine.Frame();
-                var sources = go.GetComponentsInChildren<AudioSource>();
-                var musicSource = sources.Single(a => a.clip == sounds.Music);
-                Assert.True(musicSource.isPlaying && musicSource.loop);
-                model.MusicOn = false;
-                Engine.Frame();
-                Assert.False(musicSource.isPlaying);
-                model.MusicOn = true;
-                Engine.Frame();
-                Assert.True(musicSource.isPlaying);
-                model.SoundOn = false;
-                Engine.Frame();
-                Assert.All(sources.Where(a => a != musicSource), a => Assert.Equal(0f, a.volume));
-                sounds.SoundPaused = true;
-                Engine.Frame();
-                Assert.Equal(0f, AudioListener.volume);
-                sounds.SoundPaused = false;
-                Engine.Frame();
-                Assert.Equal(1f, AudioListener.volume);
-            }
-            finally
-            {
-                model.MusicOn = music;
-                model.SoundOn = sound;
-                AudioListener.volume = volume;
-            }
         }
 
         [Fact]

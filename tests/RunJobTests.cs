@@ -10,7 +10,7 @@ using T = GameModel.TutorialType;
 
 namespace Tests
 {
-    /// <summary>Jobs 1-12 and 20, played through the host.</summary>
+    /// <summary>Jobs 1-12, 20 and 21, played through the host.</summary>
     public class RunJobTests
     {
         private static readonly T[] Steps = { T.RoadJump, T.RoadTurn, T.RoadSlide, T.RoadTap, T.RoadTilt, T.RoadDoubleTap };
@@ -425,6 +425,26 @@ namespace Tests
             Assert.Equal(new[] { "DoubleTap", "Jump", "Slide", "Tap", "Tilt", "Turn" }, seen.OrderBy(k => k));
             // The double tap's coin shower gave 50; coins on the road follow.
             Assert.True(Num(Play(host, x => Num(x, "coins") > 50, 600), "coins") > 50);
+        }
+
+        // 21. Sounds, as the audio stand-in prints them: with sound off they play at volume 0; a coin
+        // streak rises in pitch; when the magnet pulls two coins in at once, the coin group's cooldown
+        // drops the second one's sound; music stops when it is switched off.
+        [Fact]
+        public void SoundsFollowTheSettingsAndCoinsRiseInPitchWithinTheirGroupsCooldown()
+        {
+            using var host = Run(From(T.None, m => (m.SoundOn, m.SelectedPowerUp, m.PurchasedPowerUp[PowerUpType.Magnet]) = (false, PowerUpType.Magnet, true)));
+            var coins = Num(Play(host, x => Num(x, "energy") == 100), "coins");
+            var pitches = Regex.Matches(host.Output, "PlayOneShot Coin volume=0 pitch=([\\d.]+) listener=1")
+                .Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(coins, pitches.Length);
+            Assert.True(pitches.Take(5).Zip(pitches.Skip(1)).All(p => p.First < p.Second), string.Join(" ", pitches));
+            var output = host.Send("doubletap");
+            Assert.Contains("Audio: PlayOneShot Power Magnet volume=0", output);
+            Assert.Single(Regex.Matches(output, "PlayOneShot Coin"));
+            Assert.Equal(coins + 2, Num(Screen(output), "coins"));
+            Assert.Contains("Audio: Play Music", host.Output);
+            Assert.Contains("Audio: Stop Music", host.Send("pause", "click ButtonQuit", "click ButtonQuitYes", "click ButtonSettings", "click ButtonMusic"));
         }
     }
 }

@@ -1,6 +1,7 @@
-// Part of the UnityEngine stand-in (a plain headless stand-in for the engine, written from the game's callers): engine components and assets; they hold state only.
+// Part of the UnityEngine stand-in (a plain headless stand-in for the engine, written from the game's callers): engine components and assets; they hold state only, and audio sources print what they play.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -141,9 +142,16 @@ namespace UnityEngine
         public int timeSamples { get; set; }
         public bool isPlaying { get { return playing; } }
 
-        public void Play() { playing = true; }
-        public void Stop() { playing = false; }
-        public void PlayOneShot(AudioClip clip) { }
+        public void Play() { playing = true; Debug.Log("Audio: Play " + Name(clip)); }
+        public void Stop() { playing = false; Debug.Log("Audio: Stop " + Name(clip)); }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            Debug.Log(string.Format(CultureInfo.InvariantCulture, "Audio: PlayOneShot {0} volume={1:0.##} pitch={2:0.##} listener={3:0.##}",
+                Name(clip), volume, pitch, AudioListener.volume));
+        }
+
+        private static string Name(AudioClip clip) { return clip == null ? "(no clip)" : clip.name; }
     }
 
     /// <summary>Remembers its parameters and the last state played.</summary>
