@@ -1,6 +1,6 @@
 // Android bridge stand-in: the phone, its games service and its ad service are not rebuilt. The
 // activity answers the locale (ANDROID_LOCALE, default en) and hands out the games service, which
-// records the calls it gets; the interstitial ad loads, answers isLoaded and counts shows. Every
+// prints the calls it gets; the interstitial ad loads, answers isLoaded and counts shows. Every
 // call is logged.
 using System;
 using System.Linq;

@@ -33,11 +33,8 @@ public class UIEventListener : MonoBehaviour
 
 public class UITweener : MonoBehaviour
 {
-    public float tweenFactor;
-
     public void ResetToBeginning()
     {
-        tweenFactor = 0f;
     }
 }
 

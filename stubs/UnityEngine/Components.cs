@@ -117,7 +117,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1;
     }
 
     public class AudioClip : Object
@@ -176,8 +175,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public void SetBool(int id, bool value) { Parameters[id] = value ? 1 : 0; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-        public bool GetBool(int id) { return GetFloat(id) != 0; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
     }
 

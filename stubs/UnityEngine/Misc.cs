@@ -6,7 +6,6 @@ using System.IO;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -97,7 +96,6 @@ namespace UnityEngine
         private static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>(), frameKeys = new HashSet<KeyCode>();
 
         public static int touchCount { get { return frameTouches.Length; } }
-        public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
         public static Touch GetTouch(int index) { return frameTouches[index]; }
         public static bool GetKeyDown(KeyCode key) { return frameKeys.Contains(key); }
         public static Vector3 acceleration { get; private set; }

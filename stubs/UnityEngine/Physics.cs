@@ -107,8 +107,6 @@ namespace UnityEngine
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
         }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-
         /// <summary>Host: registers a layer of the project's settings.</summary>
         public static void SetLayerName(int layer, string layerName) { names[layer] = layerName; }
     }

@@ -35,10 +35,8 @@ namespace UnityEngine
 
         public static float deltaTime { get; internal set; }
         public static float smoothDeltaTime { get; internal set; }
-        public static float time { get { return (float)now; } }
         public static float realtimeSinceStartup { get { return (float)realtime; } }
         public static int frameCount { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get { return scale; } set { scale = Math.Max(0, value); } }
     }
 
