@@ -29,7 +29,7 @@ namespace Assets.Scripts.Model.Level
 			UIEventListener.Get(binding.ButtonMusic).onClick = this.OnMusicClicked;
 			binding.SpriteMusic.spriteName = SerializationHelper.PlayerModel.MusicOn ? binding.SpriteSoundOn : binding.SpriteSoundOff;
 			UIEventListener.Get(binding.ButtonTutorial).onClick = this.OnTutorialClicked;
-			// Check mark is shown while any Power tutorial is still incomplete.
+			// Check mark is shown while any Road tutorial is still incomplete.
 			binding.SpriteCheckTutorial.SetActive(SerializationHelper.PlayerModel.HasIncompletedTutorials(PathType.Road));
 			UIEventListener.Get(binding.ButtonSettingsBack).onClick = this.OnBackClicked;
 		}

@@ -591,7 +591,7 @@ namespace Assets.Scripts.Model.Level
             if (currentTutorial == TutorialType.RoadDoubleTap && roadDoubleTapAction > 0)
                 controller.TutorialMenuBinding.MapItems[TutorialKey.RoadDoubleTap].Deactivate(false);
 
-            // Each road built during the Chasm tutorial counts as one Chasm action, so it
+            // Each road built during the RoadTilt tutorial counts as one RoadTilt action, so it
             // completes after two builds.
             if (currentTutorial == TutorialType.RoadTilt)
                 controller.IncrementTutorialAction(TutorialType.RoadTilt);
