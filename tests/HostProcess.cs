@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using GameModel;
 using GameSerializer;
+using Xunit;
 
 namespace Tests
 {
@@ -57,8 +58,21 @@ namespace Tests
             return Path.Combine(Path.GetTempPath(), "runner-tests", Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>Sends the commands and returns what the host printed for them.</summary>
+        /// <summary>Sends the commands and returns what the host printed for them; a click that finds no widget fails.</summary>
         public string Send(params string[] commands)
+        {
+            var output = Exchange(commands);
+            Assert.DoesNotContain("nothing to click", output);
+            return output;
+        }
+
+        /// <summary>Clicks the widget and tells whether the host found none to click.</summary>
+        public bool Missing(string widget)
+        {
+            return Exchange("click " + widget).Contains("nothing to click: " + widget);
+        }
+
+        private string Exchange(params string[] commands)
         {
             var from = lines.Count;
             try

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Scripts.Helper;
 using Assets.Scripts.Model.Level;
-using Assets.Scripts.Runtime;
 using GameModel;
 using GameSerializer;
 using UnityEngine;
@@ -219,7 +218,7 @@ namespace Tests
         {
             using var host = Launch();
             host.Send("click ButtonGooglePlus");
-            Assert.Contains("nothing to click: ButtonGooglePlus", host.Send("click ButtonGooglePlus"));
+            Assert.True(host.Missing("ButtonGooglePlus"));
             Assert.DoesNotContain("FB.Login", host.Send("click ButtonLogin"));
             Assert.DoesNotContain("saveScore", host.Send("signin fail"));
             Assert.Contains("GameServicesController.connectUser()", host.Send("click ButtonGooglePlus"));
@@ -257,7 +256,7 @@ namespace Tests
         {
             using var host = Launch(m => m.Social.FacebookAutoLogin = true);
             Assert.DoesNotContain("FB.Login", host.Output);
-            Assert.Contains("nothing to click: ButtonLogin", host.Send("click ButtonLogin"));
+            Assert.True(host.Missing("ButtonLogin"));
             Assert.Contains("FB.Login basic_info,publish_actions", host.Send("frames 300"));
         }
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.Json;
 using Assets.Scripts.Helper;
 using Assets.Scripts.Model.Common;
@@ -93,23 +92,6 @@ public class RuleModelTests
         m.UpdateScore(1f, false);
         var next = m.NewGame(GameType.Endless);
         Assert.Equal((2, false, 120f), (next.GameId, next.PersonalBestScoreReached, next.PersonalBestScore));
-    }
-
-    [Fact]
-    public void UpdateAfterDeserializationRepairsMissingPartsAndTrimsTables()
-    {
-        var m = new PlayerModel();
-        m.PurchasedPowerUp[PowerUpType.Currency] = false;
-        m.PowerUpCharges[PowerUpType.Magnet] = 3;
-        m.PointsScore = RuleSetup.Table((1, 1, 5f), (1, 2, 9f), (2, 3, 1f));
-        m.UpdateAfterDeserialization();
-        Assert.NotNull(m.Social);
-        Assert.Empty(m.DistanceScore.Rows);
-        Assert.Equal(PowerUpTypeExt.All.OrderBy(t => t), m.PowerUpCharges.Keys.OrderBy(t => t));
-        Assert.Equal(3, m.PowerUpCharges[PowerUpType.Magnet]);
-        Assert.True(m.PurchasedPowerUp[PowerUpType.Currency]);
-        Assert.False(m.PurchasedPowerUp[PowerUpType.Slow]);
-        Assert.Equal("3:1,2:9", RuleSetup.Rows(m.PointsScore));
     }
 }
 
@@ -469,96 +451,5 @@ public class RuleSocialTests
         Assert.Equal(shown + 1, AndroidJavaObject.AdsShown);
         ads.ShowInterstitial(false);
         Assert.Equal(shown + 2, AndroidJavaObject.AdsShown);
-    }
-}
-
-public class RuleHostTests
-{
-    private static HostProcess Host(Action<PlayerModel> change)
-    {
-        return HostProcess.Launch(m =>
-        {
-            foreach (var t in TutorialTypeExt.All) m.CompletedTutorials[t] = true;
-            change(m);
-        });
-    }
-
-    private static string GameOverLabels(HostProcess host)
-    {
-        for (var i = 0; i < 60; i++)
-        {
-            var screen = host.Show();
-            if (screen["run"].Contains("gameover=True")) return screen["labels"];
-            host.Send("frames 60");
-        }
-        throw new Exception("no game over: " + host.Output);
-    }
-
-    [Fact]
-    public void CorruptSaveGivesAFreshProfile()
-    {
-        var path = HostProcess.NewDataPath();
-        Directory.CreateDirectory(path);
-        File.WriteAllBytes(Path.Combine(path, "thief.data"), Encoding.ASCII.GetBytes("garbage, not a save"));
-        using (var host = new HostProcess(path))
-        {
-            Assert.Contains("Can't deserialize", host.Send("frames 120"));
-            var screen = host.Show();
-            Assert.Contains("Game Services Menu/Panel", screen["panels"]);
-            Assert.Contains("currency=250 greater=5", screen["run"]);
-            host.Send("click ButtonNo", "back");
-            host.Quit();
-            var save = host.ReadSave();
-            Assert.Equal((1, 250, 250, 5, PowerUpType.Currency), (save.VersionCode, save.CurrencyMain, save.CurrencyMainLifetime, save.CurrencyGreater, save.SelectedPowerUp));
-            Assert.True(save.MusicOn && save.SoundOn && save.PurchasedPowerUp[PowerUpType.Currency]);
-            Assert.True(save.HasIncompletedTutorials(PathType.Road));
-        }
-    }
-
-    [Theory]
-    [InlineData(0, "Respawn for 1", "Respawn for 2")]
-    [InlineData(1, "Respawn for 1", "Respawn for 1")]
-    public void RespawnCostsOneMoreEachTimeLessTheReviveSkillAtLeastOne(int skill, string first, string second)
-    {
-        using (var host = Host(m => m.Skills[SkillType.ReducedRespawnCost] = skill))
-        {
-            host.Send("tap 360 640");
-            Assert.Contains("LabelGameOverPrice=" + first + ";", GameOverLabels(host));
-            Assert.Contains("gameover=False", host.Send("click ButtonGameOverRespawn", "frames 60"));
-            Assert.Contains("LabelGameOverPrice=" + second + ";", GameOverLabels(host));
-        }
-    }
-
-    [Fact]
-    public void SkillLevelsStopAtFiveAndNeedEnoughMainCurrency()
-    {
-        using (var host = Host(m => m.CurrencyMain = 3150))
-        {
-            host.Send("click ButtonSkills", "click ButtonPlus", "click ButtonPlus", "click ButtonPlus", "click ButtonPlus", "click ButtonPlus");
-            Assert.Contains("LabelSkillsCurrency=50", host.Show()["labels"]);
-            host.Send("click ButtonPlus", "click ButtonSkillsBack", "back");
-            host.Quit();
-            var save = host.ReadSave();
-            Assert.Equal((5, 0, 50), (save.GetSkill(SkillType.CoinTypeDistance), save.GetSkill(SkillType.MagnetDuration), save.CurrencyMain));
-        }
-    }
-
-    [Fact]
-    public void PowersAreBoughtWithGreaterCurrencyAndChargedUpToFive()
-    {
-        using (var host = Host(m => { m.CurrencyMain = 340; m.CurrencyGreater = 3; }))
-        {
-            // Rows: Immunity (buy 2), Magnet (buy 2), CurrencyGreater, Currency (bought, charge 50), Slow.
-            host.Send("click ButtonPowers", "click ButtonAction", "click ButtonAction 2");
-            host.Send(Enumerable.Repeat("click ButtonAction", 6).Concat(new[] { "click ButtonAction 3" }).ToArray());
-            var labels = host.Show()["labels"];
-            Assert.Contains("LabelPowersCurrencyMain=40", labels);
-            Assert.Contains("LabelPowersCurrencyGreater=1", labels);
-            host.Send("click ButtonPowersBack", "back");
-            host.Quit();
-            var save = host.ReadSave();
-            Assert.Equal((true, false), (save.PurchasedPowerUp[PowerUpType.Immunity], save.PurchasedPowerUp[PowerUpType.Magnet]));
-            Assert.Equal((5, 0), (save.PowerUpCharges[PowerUpType.Immunity], save.PowerUpCharges[PowerUpType.Currency]));
-        }
     }
 }

@@ -174,7 +174,7 @@ namespace Tests
             Assert.Contains("hardcore=" + hardcore, s["run"]);
             Assert.InRange(Num(s, "velocity"), hardcore ? 10.5f : 10.1f, hardcore ? 11f : 10.3f);
             Assert.Equal(hardcore, !Crash(host)["labels"].Contains("LabelGameOverPrice"));
-            Assert.Equal(hardcore, host.Send("click ButtonGameOverRespawn").Contains("nothing to click"));
+            Assert.Equal(hardcore, host.Missing("ButtonGameOverRespawn"));
             var save = host.ReadSave();
             Assert.InRange(save.DistanceScore.Get(), 25, 29);
             Assert.Equal(hardcore ? save.DistanceScore.Get() : 0, save.HardcoreScore.Get());
