@@ -417,7 +417,7 @@ namespace Host
             road.TrapAction = TrapActionType.Tap;
             var go = Go("Door Frame", road.transform, LayerMask.NameToLayer("Tap Target"));
             go.transform.localPosition = new Vector3(0f, 0f, 10f);
-            go.AddComponent<AudioSource>();
+            go.AddComponent<AudioSource>().clip = new AudioClip("Door");
             var door = go.AddComponent<DoorDescriptor>();
             door.OpenTime = 0.5f;
             door.TapCollider = Box(go, new Vector3(0f, 1f, 0f), new Vector3(6f, 12f, 2f), true);
