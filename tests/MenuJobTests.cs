@@ -295,15 +295,21 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void MissingOrUnreadableProfileGivesAFreshOne(bool unreadable)
+        [InlineData(false, false)]
+        [InlineData(true, false)]
+        [InlineData(true, true)] // another process holds the file while the game reads it
+        public void MissingOrUnreadableProfileGivesAFreshOne(bool unreadable, bool locked)
         {
             var path = HostProcess.NewDataPath();
             Directory.CreateDirectory(path);
-            if (unreadable) File.WriteAllBytes(Path.Combine(path, "thief.data"), new byte[] { 0xFF, 0xFF, 0xFF, 0x0F, 0x42 });
+            var file = Path.Combine(path, "thief.data");
+            if (unreadable) File.WriteAllBytes(file, new byte[] { 0xFF, 0xFF, 0xFF, 0x0F, 0x42 });
+            var hold = locked ? File.Open(file, FileMode.Open, FileAccess.Read, FileShare.None) : null;
             using var host = new HostProcess(path);
-            Assert.Equal(unreadable, host.Send("frames 120").Contains("Error: Can't deserialize"));
+            host.Send();
+            hold?.Dispose();
+            host.Send("frames 120");
+            Assert.Equal(unreadable, host.Output.Contains(locked ? "Error: Can't open" : "Error: Can't deserialize"));
             var screen = host.Show();
             Assert.Contains("Game Services Menu/Panel", screen["panels"]);
             Assert.Contains("currency=250 greater=5", screen["run"]);

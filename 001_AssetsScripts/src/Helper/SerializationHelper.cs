@@ -25,9 +25,18 @@ namespace Assets.Scripts.Helper
 
 			if (File.Exists(SavePath))
 			{
-                using (var stream = File.OpenRead(SavePath))
+                try
                 {
-                    PlayerModel = DeserializeSafe<PlayerModel>(stream) ?? new PlayerModel(true);
+                    using (var stream = File.OpenRead(SavePath))
+                    {
+                        PlayerModel = DeserializeSafe<PlayerModel>(stream) ?? new PlayerModel(true);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A save that can't be opened, e.g. locked or access denied, is unreadable too.
+                    Debug.LogError("Can't open: " + ex);
+                    PlayerModel = new PlayerModel(true);
                 }
 			}
 			else
