@@ -385,8 +385,8 @@ namespace Assets.Scripts.Model.Level
 			else if (poolObject.RoadModel)
 			{
 				// Regenerates every road from this one forward, since each copies state from the
-				// one behind it.
-				for (PoolObject cur = poolObject; cur != null; cur = cur.RoadModel.ForwardTree)
+				// one behind it; the walk stops at the first piece that is not a road.
+				for (PoolObject cur = poolObject; cur != null && cur.RoadModel; cur = cur.RoadModel.ForwardTree)
 					OnRoad(cur, environment, levelModel);
 			}
 		}
