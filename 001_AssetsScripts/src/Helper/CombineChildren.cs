@@ -52,8 +52,9 @@ public class CombineChildren : MonoBehaviour
 			var combine = meshes.Value.ToArray();
 
 			// A single material uses this object's own SkinnedMeshRenderer, added if absent;
-			// several materials get one child object each.
-			if (materialToMesh.Count == 1)
+			// several materials, or an object that already has another renderer, get one child
+			// object each.
+			if (materialToMesh.Count == 1 && (!(bool)renderer || renderer is SkinnedMeshRenderer))
 			{
 				if (!(bool)GetComponent(typeof(SkinnedMeshRenderer)))
 				    gameObject.AddComponent<SkinnedMeshRenderer>();
