@@ -59,7 +59,7 @@ namespace Assets.Scripts.Model.Player
                 return true;
             }
 
-            Vector3 shadowPosition = new Vector3(0, -controller.JumpHeight * Mathf.Clamp01(reactivity * Mathf.Sin(Mathf.Lerp(0, Mathf.PI, elapsedTime / jumpTime))) - Constants.ShadowPosition.y, Constants.ShadowPosition.z);
+            Vector3 shadowPosition = new Vector3(0, -controller.JumpHeight * Mathf.Clamp01(reactivity * Mathf.Sin(Mathf.Lerp(0, Mathf.PI, elapsedTime / jumpTime))) + Constants.ShadowPosition.y, Constants.ShadowPosition.z);
             controller.ShadowTransform.localPosition = shadowPosition;
 
             var verticalVelocity = Mathf.Cos(Mathf.Lerp(0, Mathf.PI, elapsedTime / jumpTime));
