@@ -78,7 +78,7 @@ namespace Assets.Scripts.Runtime
             this.motionType = motionType;
         }
 
-        public static readonly TutorialKey RodadTurnLeft = new TutorialKey(TutorialType.RoadTurn, UserMotionType.SwipeLeft);
+        public static readonly TutorialKey RoadTurnLeft = new TutorialKey(TutorialType.RoadTurn, UserMotionType.SwipeLeft);
         public static readonly TutorialKey RoadTurnRight = new TutorialKey(TutorialType.RoadTurn, UserMotionType.SwipeRight);
         public static readonly TutorialKey RoadJump = new TutorialKey(TutorialType.RoadJump, UserMotionType.SwipeUp);
         public static readonly TutorialKey RoadSlide = new TutorialKey(TutorialType.RoadSlide, UserMotionType.SwipeDown);

@@ -35,9 +35,9 @@ namespace Assets.Scripts.Model.Player
         public override void PostInitialize()
         {
             controller.ImmuneTime = 0;
-            foreach(var k in controller.ImmunityEffect)
+            foreach(var immunityEffect in controller.ImmunityEffect)
             {
-                k.SetActive(false);
+                immunityEffect.SetActive(false);
             }
             controller.MagnetTime = 0;
             controller.MagnetRoot.SetActive(false);

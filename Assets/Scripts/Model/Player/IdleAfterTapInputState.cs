@@ -1,3 +1,4 @@
+using Assets.Scripts.Model.Common;
 using UnityEngine;
 
 namespace Assets.Scripts.Model.Player
@@ -13,7 +14,7 @@ namespace Assets.Scripts.Model.Player
         public IdleAfterTapInputState(PlayerController controller)
             : base(controller)
         {
-            time = Time.realtimeSinceStartup + 0.5f;
+            time = Time.realtimeSinceStartup + Constants.DoubleTapTime;
         }
 
         public override void OnTouchDown(Vector3 pos, int finger)

@@ -68,8 +68,7 @@ namespace Assets.Scripts.Model.Player
             // Height follows a sine arc over the jump. Reactivity above 1 flattens the top,
             // because the clamp caps the arc at JumpHeight.
             float y = startHeight + controller.JumpHeight * Mathf.Clamp01(reactivity * Mathf.Sin(Mathf.Lerp(0, Mathf.PI, elapsedTime / jumpTime)));
-            Vector3 positionPlayer = new Vector3(position.x, y, position.z);
-            controller.RootTransform.position = positionPlayer;
+            controller.RootTransform.position = new Vector3(position.x, y, position.z);
 
             return false;
         }

@@ -533,9 +533,9 @@ namespace Assets.Scripts.Model.Player
 
         public void OnDoubleTap()
         {
-            var state = Assets.Scripts.Helper.SerializationHelper.PlayerModel.Game;
+            var gameData = Assets.Scripts.Helper.SerializationHelper.PlayerModel.Game;
             // Fires only with a full meter, a ready state and a live game.
-            if (UnityEngine.Mathf.Abs(state.Energy - MaxEnergy) >= 0.01f || !IsReady || IsGameOver)
+            if (UnityEngine.Mathf.Abs(gameData.Energy - MaxEnergy) >= 0.01f || !IsReady || IsGameOver)
             {
                 return;
             }
@@ -546,7 +546,7 @@ namespace Assets.Scripts.Model.Player
                 IncrementTutorialAction(TutorialType.RoadDoubleTap);
             }
 
-            state.Energy = 0;
+            gameData.Energy = 0;
             // The returned duration sets both the cooldown and the full value used to scale the
             // meter.
             powerCooldownFull = powerCooldown = ActivatePowerUp(SelectedPowerUp, true);
@@ -555,16 +555,16 @@ namespace Assets.Scripts.Model.Player
         public float ActivatePowerUp(PowerUpType type, bool doubleTap)
         {
             int charges;
-            var charge = Assets.Scripts.Helper.SerializationHelper.PlayerModel.PowerUpCharges;
+            var powerUpCharges = Assets.Scripts.Helper.SerializationHelper.PlayerModel.PowerUpCharges;
             // With no entry, TryGetValue leaves charges at 0, so no amplification.
-            charge.TryGetValue(type, out charges);
+            powerUpCharges.TryGetValue(type, out charges);
 
             // A double tap with a stored charge spends one charge and scales the effect by the
             // binding's Effect; otherwise the multiplier is 1.
             var amplified = doubleTap && charges > 0;
             if (amplified)
             {
-                charge[type] = charges - 1;
+                powerUpCharges[type] = charges - 1;
             }
             var effectMultiplier = amplified ? MapPowers[type].Effect : 1;
 

@@ -47,22 +47,22 @@ namespace Assets.Scripts.Model.Player
 					// second, and at |x| = 1 it is 15.
 					float tiltBlend = Mathf.Lerp(1, 15, Mathf.Abs(accelX));
 
-					Transform transform1 = controller.RootTransform;
+					Transform rootTransform = controller.RootTransform;
 					// Tilt is scaled by 10 and clamped to [-1, 1], so full sideways offset is
 					// reached at 0.1 of tilt. For example, x = 0.05 gives an offset of 0.5.
 					controller.HorizontalOffset = accelX < 0 ? Mathf.Max(-1, 10*accelX) : Mathf.Min(1, 10*accelX);
 
-					Vector3 currentPosition = transform1.position;
-					Vector3 tilteredPosition = transform1.rotation * new Vector3(controller.HorizontalOffset, currentPosition.y, 0);
+					Vector3 currentPosition = rootTransform.position;
+					Vector3 tiltedPosition = rootTransform.rotation * new Vector3(controller.HorizontalOffset, currentPosition.y, 0);
 
 					// Distance is always positive, so the sign of the tilt restores the direction.
-					float tiltStrafeDistance = (accelX < 0 ? -1 : 1) * Vector3.Distance(currentPosition, tilteredPosition);
+					float tiltStrafeDistance = (accelX < 0 ? -1 : 1) * Vector3.Distance(currentPosition, tiltedPosition);
 
 					// Eases the strafe toward the clamped target at 2.5 per second, so jitter in
 					// the accelerometer does not reach the animation.
 					this.currentStrafe = Mathf.Lerp(currentStrafe, Mathf.Clamp(tiltStrafeDistance, -1, 1), 2.5f * deltaTime);
 					controller.Animator.SetFloat(controller.AnimIdStrafe, this.currentStrafe);
-					transform1.position = Vector3.Lerp(currentPosition, tilteredPosition, tiltBlend * deltaTime);
+					rootTransform.position = Vector3.Lerp(currentPosition, tiltedPosition, tiltBlend * deltaTime);
 
 					break;
 

@@ -85,16 +85,16 @@ namespace Assets.Scripts.Model.Player
         /// </summary>
         private void SetupSkillValues(PlayerModel playerModel)
         {
-            SkillBinding skill = controller.MapSkills[SkillType.MagnetDuration];
+            SkillBinding magnetBinding = controller.MapSkills[SkillType.MagnetDuration];
             int magnetSkill = playerModel.GetSkill(SkillType.MagnetDuration);
-            controller.MaxMagnetTime = skill.BaseValue + (magnetSkill > 0 ? skill.PerPointValues[magnetSkill - 1] : 0);
+            controller.MaxMagnetTime = magnetBinding.BaseValue + (magnetSkill > 0 ? magnetBinding.PerPointValues[magnetSkill - 1] : 0);
             Debug.Log("MaxMagnetTime: " + controller.MaxMagnetTime + " @" + magnetSkill);
 
             int energySkill = playerModel.GetSkill(SkillType.PowerPerCoin);
-            SkillBinding binding = controller.MapSkills[SkillType.PowerPerCoin];
+            SkillBinding energyBinding = controller.MapSkills[SkillType.PowerPerCoin];
             // Energy is multiplicative. With BaseValue 10 and a per-point value of 0.2, each pick
             // gives 12.
-            controller.EnergyPerPick = binding.BaseValue * (1 + (energySkill > 0 ? binding.PerPointValues[energySkill - 1] : 0));
+            controller.EnergyPerPick = energyBinding.BaseValue * (1 + (energySkill > 0 ? energyBinding.PerPointValues[energySkill - 1] : 0));
             Debug.Log("EnergyPerPick: " + controller.EnergyPerPick + " @" + energySkill);
 
             int slowSkill = playerModel.GetSkill(SkillType.SlowPercent);

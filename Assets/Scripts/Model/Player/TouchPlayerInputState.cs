@@ -91,10 +91,10 @@ namespace Assets.Scripts.Model.Player
             controller.MotionPosition = pos;
             controller.MotionFinger = finger;
 
-            var deltaTime = Time.realtimeSinceStartup - time;
+            var touchDuration = Time.realtimeSinceStartup - time;
             // A tap is under 0.5 seconds, within 30 pixels each way, and not the second press of a
             // double tap.
-            var isTap = deltaTime < 0.5f && !afterDoubleTap && vertical <= 30f && horizontal <= 30f;
+            var isTap = touchDuration < 0.5f && !afterDoubleTap && vertical <= 30f && horizontal <= 30f;
             controller.SetInputState(isTap ? (PlayerInputState)new IdleAfterTapInputState(controller) : new IdlePlayerInputState(controller), finger);
         }
     }

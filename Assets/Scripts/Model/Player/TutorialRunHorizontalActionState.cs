@@ -46,10 +46,10 @@ namespace Assets.Scripts.Model.Player
             ProcessSlide(playerModel);
             ProcessTilt(playerModel);
 
-            bool deviceTurned = ProcessTurn(playerModel);
-            bool trapConsumed = ProcessTap(playerModel);
+            bool turnConsumed = ProcessTurn(playerModel);
+            bool tapConsumed = ProcessTap(playerModel);
 
-            if (!trapConsumed && !(deviceTurned))
+            if (!tapConsumed && !turnConsumed)
                 base.Update(deltaTime);
         }
 
@@ -57,11 +57,11 @@ namespace Assets.Scripts.Model.Player
         {
             if (!playerModel.IsTutorialCompleted(TutorialType.RoadSlide))
             {
-                Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Slide);
+                Vector3? trapPoint = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Slide);
                 // The hint shows only when a matching trap lies ahead within slide distance. The
                 // distance is measured as the length of the trap's world position, which the
                 // comparison treats as the distance from the runner.
-                ShowIndicator(TutorialKey.RoadSlide, vector.HasValue && vector.Value.magnitude <= controller.SlideDistance);
+                ShowIndicator(TutorialKey.RoadSlide, trapPoint.HasValue && trapPoint.Value.magnitude <= controller.SlideDistance);
             }
             else
             {
@@ -74,10 +74,10 @@ namespace Assets.Scripts.Model.Player
         {
             if (!playerModel.IsTutorialCompleted(TutorialType.RoadJump))
             {
-                Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Jump);
+                Vector3? trapPoint = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Jump);
                 // The jump hint appears 2 units earlier than the jump distance. The tilt and tap
                 // hints use a margin of 5.
-                ShowIndicator(TutorialKey.RoadJump, vector.HasValue && vector.Value.magnitude <= controller.JumpDistance + 2);
+                ShowIndicator(TutorialKey.RoadJump, trapPoint.HasValue && trapPoint.Value.magnitude <= controller.JumpDistance + 2);
             }
             else
             {
@@ -90,8 +90,8 @@ namespace Assets.Scripts.Model.Player
         {
             if (!playerModel.IsTutorialCompleted(TutorialType.RoadTilt))
             {
-                Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Tilt);
-                ShowIndicator(TutorialKey.RoadTilt, vector.HasValue && vector.Value.magnitude <= controller.JumpDistance + 5);
+                Vector3? trapPoint = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Tilt);
+                ShowIndicator(TutorialKey.RoadTilt, trapPoint.HasValue && trapPoint.Value.magnitude <= controller.JumpDistance + 5);
             }
             else
             {
@@ -103,8 +103,8 @@ namespace Assets.Scripts.Model.Player
         {
             if (!playerModel.IsTutorialCompleted(TutorialType.RoadTap))
             {
-                Vector3? vector = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Tap);
-                ShowIndicator(TutorialKey.RoadTap, vector.HasValue && vector.Value.magnitude <= controller.JumpDistance + 5);
+                Vector3? trapPoint = ForwardTrapPoint(controller.Level.Model.Road, TrapActionType.Tap);
+                ShowIndicator(TutorialKey.RoadTap, trapPoint.HasValue && trapPoint.Value.magnitude <= controller.JumpDistance + 5);
             }
             else
             {
@@ -138,23 +138,23 @@ namespace Assets.Scripts.Model.Player
                 if (controller.Level.Model.ProcessTurnMotion(UserMotionType.SwipeRight, controller.TurnMotionDistance, true))
                 {
                     ShowIndicator(TutorialKey.RoadTurnRight, true);
-                    ShowIndicator(TutorialKey.RodadTurnLeft, false);
+                    ShowIndicator(TutorialKey.RoadTurnLeft, false);
                 }
                 else if (controller.Level.Model.ProcessTurnMotion(UserMotionType.SwipeLeft, controller.TurnMotionDistance, true))
                 {
                     ShowIndicator(TutorialKey.RoadTurnRight, false);
-                    ShowIndicator(TutorialKey.RodadTurnLeft, true);
+                    ShowIndicator(TutorialKey.RoadTurnLeft, true);
                 }
                 else
                 {
                     ShowIndicator(TutorialKey.RoadTurnRight, false);
-                    ShowIndicator(TutorialKey.RodadTurnLeft, false);
+                    ShowIndicator(TutorialKey.RoadTurnLeft, false);
                 }
             }
             else
             {
                 ShowIndicator(TutorialKey.RoadTurnRight, false);
-                ShowIndicator(TutorialKey.RodadTurnLeft, false);
+                ShowIndicator(TutorialKey.RoadTurnLeft, false);
             }
 
             // Turn on dead end
