@@ -26,8 +26,8 @@ namespace Assets.Scripts.Model.Level
 			binding.ButtonResume.SetActive(false);
 			binding.ButtonQuit.SetActive(false);
 
-			GameMenuBinding mainBinding = controller.GameMenuBinding;
-			mainBinding.ButtonPause.SetActive(false);
+			GameMenuBinding gameMenu = controller.GameMenuBinding;
+			gameMenu.ButtonPause.SetActive(false);
 
 			binding.SpriteDarkCover.SetActive(true);
 			binding.WindowQuitConfirm.SetActive(true);

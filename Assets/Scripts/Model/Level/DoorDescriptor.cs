@@ -19,7 +19,7 @@ namespace Assets.Scripts.Model.Level
         [HideInInspector]
         public bool Opened;
 
-        private float openTime;
+        private float elapsedTime;
 
         /// <summary>
         /// Puts the door back to closed so a reused instance starts over.
@@ -28,7 +28,7 @@ namespace Assets.Scripts.Model.Level
         {
             LeftPart.localEulerAngles = Vector3.zero;
             RightPart.localEulerAngles = Vector3.zero;
-            openTime = 0f;
+            elapsedTime = 0f;
             Opened = false;
             TapCollider.enabled = true;
             LeftCollider.enabled = true;
@@ -48,7 +48,7 @@ namespace Assets.Scripts.Model.Level
 
             TapCollider.enabled = false;
             Opened = true;
-            openTime = 0f;
+            elapsedTime = 0f;
             
             if (!SerializationHelper.PlayerModel.SoundOn)
             {
@@ -65,18 +65,18 @@ namespace Assets.Scripts.Model.Level
         {
             // An OpenTime of zero or less means nothing is animated and the blocking colliders
             // stay on.
-            if (!Opened || openTime >= OpenTime)
+            if (!Opened || elapsedTime >= OpenTime)
             {
                 return;
             }
 
-            openTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
             // Ratio runs 0 to 1 over OpenTime, so the leaves turn 0 to -90 and 0 to 90 degrees; on
             // the last frame it can go a little past 1 and Vector3.Lerp clamps it.
-            LeftPart.localEulerAngles = Vector3.Lerp(Vector3.zero, new Vector3(0f, -90f, 0f), openTime / OpenTime);
-            RightPart.localEulerAngles = Vector3.Lerp(Vector3.zero, new Vector3(0f, 90f, 0f), openTime / OpenTime);
+            LeftPart.localEulerAngles = Vector3.Lerp(Vector3.zero, new Vector3(0f, -90f, 0f), elapsedTime / OpenTime);
+            RightPart.localEulerAngles = Vector3.Lerp(Vector3.zero, new Vector3(0f, 90f, 0f), elapsedTime / OpenTime);
 
-            if (openTime >= OpenTime)
+            if (elapsedTime >= OpenTime)
             {
                 LeftCollider.enabled = false;
                 RightCollider.enabled = false;

@@ -61,10 +61,10 @@ namespace Assets.Scripts.Model.Level
             UIEventListener.Get(binding.ButtonGameOverRespawn).onClick = OnRespawnClicked;
             UIEventListener.Get(binding.ButtonGameOverReplay).onClick = OnReplayClicked;
 
-            int kind = playerModel.GetSkill(SkillType.ReducedRespawnCost);
+            int skillLevel = playerModel.GetSkill(SkillType.ReducedRespawnCost);
             SkillBinding skillBinding = this.controller.Player.MapSkills[SkillType.ReducedRespawnCost];
             // Skill level k takes the discount from PerPointValues[k - 1]; level 0 gets none.
-            float reducedPrice = kind == 0 ? 0f : skillBinding.PerPointValues[kind - 1];
+            float reducedPrice = skillLevel == 0 ? 0f : skillBinding.PerPointValues[skillLevel - 1];
             float priceF = 1f + playerModel.Game.RespawnCount - reducedPrice;
             // Cast truncates and the price is at least 1, e.g. RespawnCount 2 with a 0.5 discount:
             // 1 + 2 - 0.5 = 2.5, so 2.

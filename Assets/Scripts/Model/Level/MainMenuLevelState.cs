@@ -5,8 +5,6 @@ using Assets.Scripts.Model.Common;
 using Assets.Scripts.Runtime;
 using UnityEngine;
 
-using gs = Assets.Scripts.Runtime.MainModel;
-
 namespace Assets.Scripts.Model.Level
 {
 	/// <summary>
@@ -67,10 +65,10 @@ namespace Assets.Scripts.Model.Level
 			UIEventListener.Get(gameServicesMenu.ButtonGooglePlus).onClick = OnGameServicesClicked;
 			UIEventListener.Get(gameServicesMenu.ButtonAchievements).onClick = OnAchievementsClicked;
 			UIEventListener.Get(gameServicesMenu.ButtonLeaderboards).onClick = OnLeaderboardsClicked;
-			gs.Instance.GameServices.SetCallback(this);
+			MainModel.Instance.GameServices.SetCallback(this);
 			controller.GameServicesBinding.Grid.repositionNow = true;
 			// The Facebook button is shown only when Facebook initialized.
-			gameServicesMenu.ButtonFacebook.SetActive(gs.Instance.FacebookInitialized);
+			gameServicesMenu.ButtonFacebook.SetActive(MainModel.Instance.FacebookInitialized);
 
 			// Collects garbage while the menu is idle, then logs the heap size in KB.
 			mainMenu.SpeechBubble.SetActive(!speechHintOnce);
@@ -103,33 +101,33 @@ namespace Assets.Scripts.Model.Level
 		{
 			if (ignoreEvents) return;
 			// If not signed in, the first tap starts a login instead of opening the service UI.
-			if (!gs.Instance.GameServices.IsSignedIn)
+			if (!MainModel.Instance.GameServices.IsSignedIn)
 			{
-				gs.Instance.GameServices.ToggleLoginState();
+				MainModel.Instance.GameServices.ToggleLoginState();
 			}
 			else
 			{
-				gs.Instance.GameServices.ShowLeaderboards();
+				MainModel.Instance.GameServices.ShowLeaderboards();
 			}
 		}
 
 		private void OnAchievementsClicked(GameObject go)
 		{
 			if (ignoreEvents) return;
-			if (!gs.Instance.GameServices.IsSignedIn)
+			if (!MainModel.Instance.GameServices.IsSignedIn)
 			{
-				gs.Instance.GameServices.ToggleLoginState();
+				MainModel.Instance.GameServices.ToggleLoginState();
 			}
 			else
 			{
-				gs.Instance.GameServices.ShowAchievements();
+				MainModel.Instance.GameServices.ShowAchievements();
 			}
 		}
 
 		private void OnGameServicesClicked(GameObject go)
 		{
 			if (ignoreEvents) return;
-			gs.Instance.GameServices.ToggleLoginState();
+			MainModel.Instance.GameServices.ToggleLoginState();
 		}
 
 		public override void Destroy()
@@ -148,7 +146,7 @@ namespace Assets.Scripts.Model.Level
 			UIEventListener.Get(gameServicesMenu.ButtonLeaderboards).onClick = null;
 
 			// Cleared so game-service callbacks do not reach this state after it is replaced.
-			gs.Instance.GameServices.SetCallback(null);
+			MainModel.Instance.GameServices.SetCallback(null);
 		}
 
 		private IEnumerator SwitchCamera()
@@ -160,27 +158,27 @@ namespace Assets.Scripts.Model.Level
 			while (gameId == controller.GameId)
 			{
 				float dt = Time.deltaTime;
-				float dist1 = Vector3.Distance(mainCamera.transform.position, controller.CameraGamePosition);
-				if (dist1 > 0.0001f)
+				float positionDistance = Vector3.Distance(mainCamera.transform.position, controller.CameraGamePosition);
+				if (positionDistance > 0.0001f)
 				{
 					mainCamera.transform.position = Vector3.MoveTowards(mainCamera.transform.position, controller.CameraGamePosition, 5 * dt);
 				}
 				// Compares Euler angles, which can differ by 360 for the same rotation. The gameId
 				// exit and the final snap bound the loop in that case.
-				float dist2 = Vector3.Distance(mainCamera.transform.eulerAngles, controller.CameraGameRotation);
-				if (dist2 > 0.0001f)
+				float rotationDistance = Vector3.Distance(mainCamera.transform.eulerAngles, controller.CameraGameRotation);
+				if (rotationDistance > 0.0001f)
 				{
 					mainCamera.transform.rotation = Quaternion.RotateTowards(mainCamera.transform.rotation, targetRotation, 15 * dt);
 				}
 				Rect rect = mainCamera.rect;
-				float dist3 = Vector4.Distance(new Vector4(rect.x, rect.y, rect.width, rect.height), new Vector4(0, 0, 1, 1));
-				if (dist3 > 0.0001f)
+				float rectDistance = Vector4.Distance(new Vector4(rect.x, rect.y, rect.width, rect.height), new Vector4(0, 0, 1, 1));
+				if (rectDistance > 0.0001f)
 				{
 					// Each rect edge moves at most dt per frame, so a full-size change takes about
 					// 1 second.
 					mainCamera.rect = new Rect(Mathf.MoveTowards(rect.x, 0, dt), Mathf.MoveTowards(rect.y, 0, dt), Mathf.MoveTowards(rect.width, 1, dt), Mathf.MoveTowards(rect.height, 1, dt));
 				}
-				if (dist1 <= 0.0001f && dist2 <= 0.0001f && dist3 <= 0.0001f)
+				if (positionDistance <= 0.0001f && rotationDistance <= 0.0001f && rectDistance <= 0.0001f)
 				{
 					break;
 				}
@@ -284,16 +282,16 @@ namespace Assets.Scripts.Model.Level
 		public void SetLoginButtonText(string key)
 		{
 			// The key argument is ignored. Only the signed-in icon is updated.
-			controller.GameServicesBinding.IconGooglePlusStatus.SetActive(!gs.Instance.GameServices.IsSignedIn);
+			controller.GameServicesBinding.IconGooglePlusStatus.SetActive(!MainModel.Instance.GameServices.IsSignedIn);
 		}
 
 		public void OnLoginStateChanged(bool isLoggedIn)
 		{
 			controller.GameServicesBinding.IconGooglePlusStatus.SetActive(!isLoggedIn);
 			if (!isLoggedIn) return;
-			SocialProcessor.ReportScoresSafe(gs.Instance.GameServices);
+			SocialProcessor.ReportScoresSafe(MainModel.Instance.GameServices);
 			// The game is saved only when reporting achievements returns true.
-			if (SocialProcessor.ReportAchievementsSafe(gs.Instance.GameServices))
+			if (SocialProcessor.ReportAchievementsSafe(MainModel.Instance.GameServices))
 			{
 				SerializationHelper.SaveGame();
 			}

@@ -82,11 +82,11 @@ namespace Assets.Scripts.Model.Level
 
 		public bool IsInPool { get; private set; }
 
-		public void Activate(Vector3 position, Vector3 eulerAngles, Transform forParent)
+		public void Activate(Vector3 position, Vector3 eulerAngles, Transform parent)
 		{
 			ReturningToPool = false;
 			IsInPool = false;
-			Transform.parent = forParent;
+			Transform.parent = parent;
 			Transform.position = position;
 			Transform.eulerAngles = eulerAngles;
 			// The model is told first, then the road and crossroads compute their world exit

@@ -219,20 +219,20 @@ namespace Assets.Scripts.Model.Level
 
 			this.LastPoint = this.FineSplinePositions[this.FineSplinePositions.Length - 1];
 
-			Vector3 angle1 = FlatY(this.SplinePositions[1] - this.SplinePositions[0]);
+			Vector3 enterDirection = FlatY(this.SplinePositions[1] - this.SplinePositions[0]);
 			// Heading in the XZ plane, rounded to 0.1 degree; the cross product's Y sign makes a
 			// turn to the left negative, e.g. direction (-1,0,1) gives -45.
-			EnterAngle = Vector3.Angle(Vector3.forward, angle1);
+			EnterAngle = Vector3.Angle(Vector3.forward, enterDirection);
 			EnterAngle = (float)Math.Round(EnterAngle, 1, MidpointRounding.AwayFromZero);
-			if (Vector3.Cross(Vector3.forward, angle1).y < 0)
+			if (Vector3.Cross(Vector3.forward, enterDirection).y < 0)
 			{
 				EnterAngle = -EnterAngle;
 			}
 
-			Vector3 angle2 = FlatY(this.SplinePositions[this.SplinePositions.Length - 1] - this.SplinePositions[this.SplinePositions.Length - 2]);
-			ExitAngle = Vector3.Angle(Vector3.forward, angle2);
+			Vector3 exitDirection = FlatY(this.SplinePositions[this.SplinePositions.Length - 1] - this.SplinePositions[this.SplinePositions.Length - 2]);
+			ExitAngle = Vector3.Angle(Vector3.forward, exitDirection);
 			ExitAngle = (float) Math.Round(ExitAngle, 1, MidpointRounding.AwayFromZero);
-			if (Vector3.Cross(Vector3.forward, angle2).y < 0)
+			if (Vector3.Cross(Vector3.forward, exitDirection).y < 0)
 			{
 				ExitAngle = -ExitAngle;
 			}
@@ -241,20 +241,20 @@ namespace Assets.Scripts.Model.Level
 			RoadAngle = ExitAngle - EnterAngle;
 
 			// Y!!
-			angle1 = FlatX(this.SplinePositions[1] - this.SplinePositions[0]);
+			enterDirection = FlatX(this.SplinePositions[1] - this.SplinePositions[0]);
 			// Same as above in the YZ plane for slope; the sign comes from the cross product's X
 			// component.
-			EnterAngleY = Vector3.Angle(Vector3.forward, angle1);
+			EnterAngleY = Vector3.Angle(Vector3.forward, enterDirection);
 			EnterAngleY = (float) Math.Round(EnterAngleY, 1, MidpointRounding.AwayFromZero);
-			if (Vector3.Cross(Vector3.forward, angle1).x < 0)
+			if (Vector3.Cross(Vector3.forward, enterDirection).x < 0)
 			{
 				EnterAngleY = -EnterAngleY;
 			}
 
-			angle2 = FlatX(this.SplinePositions[this.SplinePositions.Length - 1] - this.SplinePositions[this.SplinePositions.Length - 2]);
-			ExitAngleY = Vector3.Angle(Vector3.forward, angle2);
+			exitDirection = FlatX(this.SplinePositions[this.SplinePositions.Length - 1] - this.SplinePositions[this.SplinePositions.Length - 2]);
+			ExitAngleY = Vector3.Angle(Vector3.forward, exitDirection);
 			ExitAngleY = (float)Math.Round(ExitAngleY, 1, MidpointRounding.AwayFromZero);
-			if (Vector3.Cross(Vector3.forward, angle2).x < 0)
+			if (Vector3.Cross(Vector3.forward, exitDirection).x < 0)
 			{
 				ExitAngleY = -ExitAngleY;
 			}

@@ -23,13 +23,13 @@ namespace Assets.Scripts.Model.Level
 			binding.ButtonPowers.SetActive(false);
 			binding.PanelScores.SetActive(true);
 
-			PlayerModel model = SerializationHelper.PlayerModel;
+			PlayerModel playerModel = SerializationHelper.PlayerModel;
 			// Only the total score label carries the " @" suffix.
-			binding.LabelScoreTotal.text = model.PointsScore.Get().GetScoreNumber() + " @";
-			binding.LabelScoreDistance.text = model.DistanceScore.Get().GetScoreNumber();
-			binding.LabelScorePureDistance.text = model.PureScore.Get().GetScoreNumber();
-			binding.LabelScoreLifetime.text = ((int)model.LifetimeDistance).GetScoreNumber();
-			binding.LabelScoreHardcore.text = model.HardcoreScore.Get().GetScoreNumber();
+			binding.LabelScoreTotal.text = playerModel.PointsScore.Get().GetScoreNumber() + " @";
+			binding.LabelScoreDistance.text = playerModel.DistanceScore.Get().GetScoreNumber();
+			binding.LabelScorePureDistance.text = playerModel.PureScore.Get().GetScoreNumber();
+			binding.LabelScoreLifetime.text = ((int)playerModel.LifetimeDistance).GetScoreNumber();
+			binding.LabelScoreHardcore.text = playerModel.HardcoreScore.Get().GetScoreNumber();
 
 			UIEventListener.Get(binding.ButtonScoresBack).onClick = this.OnBackClicked;
 		}

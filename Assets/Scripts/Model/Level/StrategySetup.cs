@@ -227,8 +227,8 @@ namespace Assets.Scripts.Model.Level
             // determine sequence
             int sequenceLength = GenerateSequence(exitAngleFrom, exitAngleTo);
 
-            Vector3 explosionPoint = startPosition;
-            float explosionAngle = startAngle;
+            Vector3 attachPoint = startPosition;
+            float attachAngle = startAngle;
 
             PoolObject firstObject = null, backObject = null;
 
@@ -242,8 +242,8 @@ namespace Assets.Scripts.Model.Level
                 if (firstObject == null)
                     firstObject = roadObject;
 
-                roadObject.Activate(explosionPoint - roadObject.RoadModel.GetWorldFirstPoint(new Vector3(0, explosionAngle, 0)),
-                    new Vector3(0, explosionAngle - roadObject.RoadModel.EnterAngle, 0), null);
+                roadObject.Activate(attachPoint - roadObject.RoadModel.GetWorldFirstPoint(new Vector3(0, attachAngle, 0)),
+                    new Vector3(0, attachAngle - roadObject.RoadModel.EnterAngle, 0), null);
 
                 strategyPathLength += roadObject.RoadModel.SplineLength;
                 roadObject.StrategyPathLength = strategyPathLength;
@@ -264,8 +264,8 @@ namespace Assets.Scripts.Model.Level
                     roadObject.RoadModel.HasLight = true;
                 }
 
-                explosionAngle = roadObject.RoadModel.WorldExitAngle;
-                explosionPoint = roadObject.RoadModel.GetWorldLastPoint();
+                attachAngle = roadObject.RoadModel.WorldExitAngle;
+                attachPoint = roadObject.RoadModel.GetWorldLastPoint();
 
                 if (backObject != null)
                 {
@@ -310,9 +310,9 @@ namespace Assets.Scripts.Model.Level
                 TrapActionType prevTrapAction = TrapActionType.None;
                 int lastFreeLanesKey = 0;
                 
-                bool divideSequence = false;
+                bool outOfAngleWindow = false;
 
-                for (sequenceLength = 0; sequenceLength < segment.Sequence.Length && !divideSequence; ++sequenceLength)
+                for (sequenceLength = 0; sequenceLength < segment.Sequence.Length && !outOfAngleWindow; ++sequenceLength)
                 {
                     PathNode pathNode = segment.Sequence[sequenceLength];
                     int id = pathNode.GetEffectiveId();
@@ -357,10 +357,10 @@ namespace Assets.Scripts.Model.Level
                         finalSequenceAngle += roadObject.RoadModel.ExitAngle - roadObject.RoadModel.EnterAngle;
                     // The check runs after each node, so any prefix outside the window ends this
                     // attempt.
-                    divideSequence = finalSequenceAngle < exitAngleFrom || finalSequenceAngle > exitAngleTo;
+                    outOfAngleWindow = finalSequenceAngle < exitAngleFrom || finalSequenceAngle > exitAngleTo;
                 }
 
-                if (!divideSequence && finalSequenceAngle >= exitAngleFrom && finalSequenceAngle <= exitAngleTo)
+                if (!outOfAngleWindow && finalSequenceAngle >= exitAngleFrom && finalSequenceAngle <= exitAngleTo)
                     break;
             }
             return sequenceLength;
@@ -401,19 +401,19 @@ namespace Assets.Scripts.Model.Level
                         Vector3 center = Vector3.Lerp(sp, ep, 0.5f);
                         Vector3 lightPosition = slot == 0 ? center - normal * LightRoadOffset : center + normal * LightRoadOffset;
 
-                        Boolean apply = false;
+                        bool nearWallDecoration = false;
                         foreach (var item in roadModel.WallDecorations)
                         {
                             // A light is dropped when its ground-plane position is within 1.5 of a
                             // wall decoration, so the two do not overlap.
                             if (Vector3.Distance(FlatY(item.position), FlatY(lightPosition)) <= 1.5f)
                             {
-                                apply = true;
+                                nearWallDecoration = true;
                                 break;
                             }
                         }
 
-                        if (apply)
+                        if (nearWallDecoration)
                         {
                             continue;
                         }
