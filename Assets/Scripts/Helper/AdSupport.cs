@@ -27,14 +27,14 @@ namespace Assets.Scripts.Helper
 		{
 			lock (lockObject)
 			{
-				var playerProperties = SerializationHelper.PlayerModel;
+				var playerModel = SerializationHelper.PlayerModel;
 				// Counts calls up to 7, then shows on every multiple of 7. Example: calls at 0–6
 				// only increment; at 7 the ad shows and the counter reaches 8 only after showing,
 				// so 14 is next.
-				if (playerProperties.InterstitialRotation < InterstitialRate ||
-					playerProperties.InterstitialRotation%InterstitialRate != 0)
+				if (playerModel.InterstitialRotation < InterstitialRate ||
+					playerModel.InterstitialRotation%InterstitialRate != 0)
 				{
-					playerProperties.InterstitialRotation++;
+					playerModel.InterstitialRotation++;
 					LoadIfNotLoadedAndroid();
 					return;
 				}
@@ -74,10 +74,10 @@ namespace Assets.Scripts.Helper
 			{
 				DoCreateInterstitialAndroid();
 
-				var adBuilderClass = new AndroidJavaObject("com.google.android.gms.ads.AdRequest$Builder");
-				adBuilderClass.Call<AndroidJavaObject>("addTestDevice", "YOUR_TEST_DEVICE_ID_1");
-				adBuilderClass.Call<AndroidJavaObject>("addTestDevice", "YOUR_TEST_DEVICE_ID_2");
-				interstitial.Call("loadAd", adBuilderClass.Call<AndroidJavaObject>("build"));
+				var adRequestBuilder = new AndroidJavaObject("com.google.android.gms.ads.AdRequest$Builder");
+				adRequestBuilder.Call<AndroidJavaObject>("addTestDevice", "YOUR_TEST_DEVICE_ID_1");
+				adRequestBuilder.Call<AndroidJavaObject>("addTestDevice", "YOUR_TEST_DEVICE_ID_2");
+				interstitial.Call("loadAd", adRequestBuilder.Call<AndroidJavaObject>("build"));
 			}
 			catch (Exception ex)
 			{

@@ -28,12 +28,12 @@ namespace Assets.Scripts.Helper
 			var height = Screen.height;
 			// Landscape keeps TargetWidth as the height; portrait scales it by aspect. Example:
 			// TargetWidth 480 on 720x1280 gives 480*1280/720 = 853.33, rounded to 853.
-			var actualHeigth = width > height
+			var actualHeight = width > height
 				? TargetWidth
 				: Mathf.RoundToInt(TargetWidth*(height/(float) width));
 
-			if (manualHeight != actualHeigth)
-				mRoot.manualHeight = manualHeight = actualHeigth;
+			if (manualHeight != actualHeight)
+				mRoot.manualHeight = manualHeight = actualHeight;
 		}
 	}
 }

@@ -54,9 +54,9 @@ public class CombineChildren : MonoBehaviour
 			// A single material uses this object's own SkinnedMeshRenderer, added if absent;
 			// several materials, or an object that already has another renderer, get one child
 			// object each.
-			if (materialToMesh.Count == 1 && (!(bool)renderer || renderer is SkinnedMeshRenderer))
+			if (materialToMesh.Count == 1 && (!renderer || renderer is SkinnedMeshRenderer))
 			{
-				if (!(bool)GetComponent(typeof(SkinnedMeshRenderer)))
+				if (!GetComponent(typeof(SkinnedMeshRenderer)))
 				    gameObject.AddComponent<SkinnedMeshRenderer>();
 				var skin = (SkinnedMeshRenderer)renderer;
 				// TieWeights gives two bone influences per vertex instead of one.

@@ -16,7 +16,7 @@ public class FacebookController : MonoBehaviour
 	public UIGrid Grid;
 	
 	private bool isConnected;
-	private bool isWaitingMaintetanceCallback;
+	private bool isWaitingMaintenanceCallback;
 
 	public bool IsConnectInProgress { get; private set; }
 
@@ -128,10 +128,10 @@ public class FacebookController : MonoBehaviour
 		// awaited by polling every 5 seconds.
 		while (FB.IsLoggedIn && (UserName == null || UserName.Length == 0))
 		{
-			isWaitingMaintetanceCallback = true;
+			isWaitingMaintenanceCallback = true;
 			FB.API("/me?fields=first_name", HttpMethod.GET, MaintenanceCoroutineCallback);
 
-			while (isWaitingMaintetanceCallback)
+			while (isWaitingMaintenanceCallback)
 				yield return new WaitForSeconds(5);
 		}
 	}
@@ -152,7 +152,7 @@ public class FacebookController : MonoBehaviour
         {
             // Cleared in finally so a failed or malformed response still releases the waiting
             // loop, which then retries.
-            isWaitingMaintetanceCallback = false;
+            isWaitingMaintenanceCallback = false;
             result.Dispose();
         }
 	}

@@ -52,12 +52,12 @@ namespace Assets.Scripts.Helper
 		/// Logs any failure and returns null instead of throwing; the constructor then starts a new
 		/// model.
 		/// </summary>
-		private static T DeserializeSafe<T>(Stream strm)
+		private static T DeserializeSafe<T>(Stream stream)
 			where T : class
 		{
             try
 			{
-                return (T)Serializer.Deserialize(strm, null, typeof(T));
+                return (T)Serializer.Deserialize(stream, null, typeof(T));
 			}
 			catch (Exception ex)
 			{
