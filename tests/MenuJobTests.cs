@@ -14,7 +14,7 @@ using Screen = UnityEngine.Screen;
 
 namespace Tests
 {
-    /// <summary>Jobs 13-19, 22 and the FpsCounter of 23, through the host.</summary>
+    /// <summary>Skills, powers, scores, rate, games service, Facebook, profile, ads and the FpsCounter, through the host.</summary>
     public class MenuJobTests
     {
         private const string Ad = "Android: com.google.android.gms.ads.InterstitialAd.";
@@ -347,9 +347,9 @@ namespace Tests
     }
 
     /// <summary>
-    /// Job 23 where the host prints no effect: the components on objects of their own in
-    /// this process. The engine stand-in is one static world, so these run alone; their objects
-    /// are switched off and the statics they touch put back afterwards.
+    /// The scene components whose effect the host doesn't print: the components on objects of
+    /// their own in this process. The engine stand-in is one static world, so these run alone;
+    /// their objects are switched off and the statics they touch put back afterwards.
     /// </summary>
     [Collection("Menu in-process")]
     public class MenuInProcessTests : IDisposable

@@ -10,7 +10,7 @@ using T = GameModel.TutorialType;
 
 namespace Tests
 {
-    /// <summary>Jobs 1-12, 20 and 21, played through the host.</summary>
+    /// <summary>Start-up, sign-in, menu, runs, moves, deaths, game over, pause, settings, tutorial and sounds, played through the host.</summary>
     public class RunJobTests
     {
         private static readonly T[] Steps = { T.RoadJump, T.RoadTurn, T.RoadSlide, T.RoadTap, T.RoadTilt, T.RoadDoubleTap };
